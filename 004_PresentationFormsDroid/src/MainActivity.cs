@@ -75,7 +75,7 @@ namespace Presentation.Forms.Droid
 
 		private static void AppDomain_UnhandledException(object sender, UnhandledExceptionEventArgs eventArgs)
 		{
-			var globalExceptionHandler = Resolver.Resolve<DependencyServices.IGlobalExceptionHandler>();
+			var globalExceptionHandler = Resolver.Resolve<Presentation.Forms.DependencyServices.IGlobalExceptionHandler>();
 			// A non-Exception ExceptionObject is passed on as null because of the as cast.
 			globalExceptionHandler.HandleGlobalTerminatingException(eventArgs.ExceptionObject as Exception);
 		}

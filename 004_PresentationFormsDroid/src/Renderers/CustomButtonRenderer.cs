@@ -3,6 +3,8 @@ using Presentation.Forms.Droid.Renderers;
 using Presentation.Forms.Renderers;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Button), typeof(CustomButtonRenderer))]
+
 namespace Presentation.Forms.Droid.Renderers
 {
     /// <summary>

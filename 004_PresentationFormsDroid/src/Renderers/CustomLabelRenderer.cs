@@ -5,6 +5,8 @@ using Xamarin.Forms.Platform.Android;
 using Android.Graphics;
 using Android;
 
+[assembly: ExportRenderer(typeof(Presentation.Forms.Renderers.CustomLabel), typeof(Presentation.Forms.Droid.Renderers.CustomLabelRenderer))]
+
 namespace Presentation.Forms.Droid.Renderers
 {
     public class CustomLabelRenderer : LabelRenderer

@@ -7,6 +7,8 @@ using System;
 using System.ComponentModel;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(HtmlFormattedLabel), typeof(HtmlFormattedLabelRenderer))]
+
 namespace Presentation.Forms.Droid.Renderers
 {
     public class HtmlFormattedLabelRenderer : LabelRenderer
