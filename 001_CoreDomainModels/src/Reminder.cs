@@ -15,7 +15,14 @@ namespace Core.DomainModels
         Continuation,
         Document,
         TopLevel,
-        Consent
+        Consent,
+        Message,
+        MessageReplay,
+        Appointment,
+        Journal,
+        Profile,
+        ProfileConsent,
+        Default
     }
 
     public enum DocumentType

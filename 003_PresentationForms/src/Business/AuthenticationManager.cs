@@ -7,7 +7,6 @@ using Presentation.Forms.DependencyServices;
 using Presentation.Forms.Resources;
 using Presentation.Forms.Threading;
 using Shared.ServiceModel.Settings;
-using Shared.Threading;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Essentials;

@@ -51,16 +51,16 @@ namespace Presentation.Forms.ViewModels
             // The translation service picks Danish or English text; the app resource message is
             // the fallback.
             string message = TranslationService.Translate(
-                danishString: userSettings.Municipality.ConsentMessageDanish,
-                englishString: userSettings.Municipality.ConsentMessageEnglish,
-                defaultString: AppResources.Common_ConsentDetails_DialogMessage);
+                danishTranslation: userSettings.Municipality.ConsentMessageDanish,
+                englishTranslation: userSettings.Municipality.ConsentMessageEnglish,
+                fallbackTranslation: AppResources.Common_ConsentDetails_DialogMessage);
 
             // The returned task is not awaited, so the command returns before the dialog closes
             // and dialog errors do not surface here.
             DialogService.ShowMessageAsync(
-                messageText: message,
-                dialogTitle: AppResources.Common_Info_DialogTitle,
-                okButtonText: AppResources.DialogService_PromptDialog_DefaultPositiveText);
+                message: message,
+                title: AppResources.Common_Info_DialogTitle,
+                positiveText: AppResources.DialogService_PromptDialog_DefaultPositiveText);
         }
     }
 }

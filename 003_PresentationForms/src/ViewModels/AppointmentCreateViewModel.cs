@@ -9,7 +9,6 @@ using XLabs.Ioc;
  using System.ComponentModel;
  using System.Runtime.CompilerServices;
 using PropertyChanged;
-using Shared.Annotations;
 
 namespace Presentation.Forms.ViewModels
 {

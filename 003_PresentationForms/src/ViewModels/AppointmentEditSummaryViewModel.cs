@@ -94,15 +94,15 @@ namespace Presentation.Forms.ViewModels
             var userSettings = UserSettingsStorage.GetUserSettings(municipalityCode);
 
             string message = TranslationService.Translate(
-                danishString: userSettings.Municipality.ConsentMessageDanish,
-                englishString: userSettings.Municipality.ConsentMessageEnglish,
-                defaultString: AppResources.Common_ConsentDetails_DialogMessage);
+                danishTranslation: userSettings.Municipality.ConsentMessageDanish,
+                englishTranslation: userSettings.Municipality.ConsentMessageEnglish,
+                fallbackTranslation: AppResources.Common_ConsentDetails_DialogMessage);
 
             // The dialog task is not awaited, so Info returns immediately.
             DialogService.ShowMessageAsync(
-                messageText: message,
-                dialogTitle: AppResources.Common_Info_DialogTitle,
-                okButtonText: AppResources.DialogService_PromptDialog_DefaultPositiveText);
+                message: message,
+                title: AppResources.Common_Info_DialogTitle,
+                positiveText: AppResources.DialogService_PromptDialog_DefaultPositiveText);
         }
     }
 }

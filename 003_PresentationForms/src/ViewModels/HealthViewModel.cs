@@ -3,7 +3,6 @@ using Core.DomainServices;
 using Presentation.Forms.Business;
 using Presentation.Forms.DependencyServices;
 using Presentation.Forms.Resources;
-using Presentation.Forms.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,8 +1,6 @@
 using System;
 using Xamarin.Forms;
 using Core.DomainModels;
-using Core.DomainModels.Models;
-using Core.DomainModels.Test;
 using Core.DomainServices;
 using Presentation.Forms.ViewModels;
 

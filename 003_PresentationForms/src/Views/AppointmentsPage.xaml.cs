@@ -119,8 +119,8 @@ namespace Presentation.Forms.Views
                         // nothing.
                         string buttonClicked = await DialogService.ShowActionSheetAsync(
                             title: AppResources.AppointmentsPage_AppointmentType_DialogTitle,
-                            cancelButton: AppResources.DialogService_PromptDialog_DefaultNegativeText,
-                            destructionButton: null,
+                            cancel: AppResources.DialogService_PromptDialog_DefaultNegativeText,
+                            destruction: null,
                             buttons: buttons);
 
                         if (buttonClicked == AppResources.AppointmentsPage_Appointment_DialogButton)
