@@ -1,0 +1,9 @@
+namespace Presentation.Forms.ViewModels
+{
+    /// <summary>
+    /// Marks the view models a GenericPage can create.
+    /// </summary>
+    public interface IViewModel
+    {
+    }
+}
