@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 using XLabs.Ioc;
 using Core.DomainServices;
 using ZXing.Net.Mobile.Forms;
-using Shared.Helpers;
 using Presentation.Forms.Resources;
 using Presentation.Forms.DependencyServices;
 
