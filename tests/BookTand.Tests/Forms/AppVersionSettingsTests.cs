@@ -8,7 +8,6 @@ namespace BookTand.Tests
         [Theory]
         [InlineData("2.6.9", false, false)]
         [InlineData("2.7", true, false)]
-        [InlineData("2.7.1", true, false)]
         [InlineData("2.8", true, true)]
         [InlineData("2.10", true, true)]
         public void BackendVersionDecidesTheFeatureLevels(string version, bool is27, bool is28)

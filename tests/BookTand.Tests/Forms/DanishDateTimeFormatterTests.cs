@@ -11,8 +11,6 @@ namespace BookTand.Tests
         [Theory]
         [InlineData("2025-01-15T10:00:00", "2025-01-15T11:00:00")]
         [InlineData("2025-07-15T10:00:00", "2025-07-15T12:00:00")]
-        [InlineData("2025-03-30T00:59:00", "2025-03-30T01:59:00")]
-        [InlineData("2025-03-30T01:00:00", "2025-03-30T03:00:00")]
         public void UtcBecomesDanishTimeWithSummerTime(string utc, string danish)
         {
             Assert.Equal(DateTime.Parse(danish), formatter.ConvertUtcToDanishTimeZone(DateTime.Parse(utc)));

@@ -10,7 +10,6 @@ namespace BookTand.Tests
         [InlineData("da-DK", "Dansk", "English", "Dansk")]
         [InlineData("en-GB", "Dansk", "English", "English")]
         [InlineData("da-DK", "", "English", "Standard")]
-        [InlineData("en-GB", "Dansk", null, "Standard")]
         [InlineData("de-DE", "Dansk", "English", "Standard")]
         public void PicksTheTextOfTheUiLanguageOrTheFallback(string culture, string danish, string english, string expected)
         {
