@@ -35,7 +35,7 @@ namespace Shared.Configuration
 
         static string HostUrlBasedOnConditionalCompiling()
         {
-            return "https://settings-prod.example";
+            return Environment.GetEnvironmentVariable("SETTINGS_HOST_URL") ?? "https://settings-prod.example";
         }
 
         static string DebugTextIfDebugBuild()

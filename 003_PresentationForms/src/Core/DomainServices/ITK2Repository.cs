@@ -29,9 +29,9 @@ namespace Core.DomainServices
 		Task<string> GetApiVersionAsync();
 		Task<IList<Reminder>> GetRemindersOverviewAsync();
 		/// <summary>
-		/// The person with the given id first (a reminder's id gives the person the reminder is
-		/// about), then the family members that person may see; with journalAccessOnly, only those
-		/// whose journal, messages and documents that person may see.
+		/// The person with the given id (a reminder's id gives the person the reminder is about)
+		/// and, when it is the logged-in user, then the family members the user may see; with
+		/// journalAccessOnly, only persons whose journal, messages and documents the user may see.
 		/// </summary>
 		Task<IList<Person>> GetPatientsAsync(string userId, bool journalAccessOnly);
 		Task<IEnumerable<Appointment>> GetAppointmentsAsync(string userId);
