@@ -4,14 +4,20 @@
 // Start API (for test harnesses, in-process):
 //     await using StubServerHandle server = await StubServer.StartAsync();   // port 0: a free port
 //     server.BaseUrl        // "http://127.0.0.1:<port>": give it to the app as SETTINGS_HOST_URL
+//                           // (Environment.SetEnvironmentVariable before the app's Setup runs)
 //     server.LastSmsCode    // the last SMS code made (also printed to the console)
 // Each start has fresh state from seed.json. Disposing stops the server.
+// Seeded users (CPR number / password / activation code):
+//     Sydby Kommune (TK2 2.8): Mette Hansen 0505821234 / Sydby2024 / SY7315, all rights, mother of
+//         Emma (9) and Oliver (16, journal not shared); Lars Jensen 1709891234 / Sydby2024 / SY9902,
+//         reminders and profile rights only
+//     Nordby Kommune (TK2 2.6): Anne Nielsen 1203901234 / Nordby2024 / NB4821
 //
 // Settings API (X-ApiKey must be the seed's ApiKey, the key the app sends; 401 otherwise):
 //     GET Api/Settings/Version, GET Api/Settings/Municipality, GET Api/Settings/File?filename=
 // TK2 API under each municipality's Url ({BaseUrl}/tk2/{MunicipalityCode}/), JSON in and out:
 //     POST Login checks CPR number, password, activation code and backend version, and sets the
-//     session cookie every other call needs (401 without it); the calls are listed in Start below
+//     session cookie every other call needs (401 without it); the calls are mapped in StartAsync
 //     and what they do is in Tk2Backend.
 using System;
 using System.Collections.Generic;
