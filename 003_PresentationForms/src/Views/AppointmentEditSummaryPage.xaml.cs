@@ -26,7 +26,7 @@ namespace Presentation.Forms.Views
             BindingContext = ViewModel;
             // Behaviors do not inherit the Editor's BindingContext, so the MaxLength binding needs
             // one set explicitly.
-            EntryLengthValidatorBehavior.BindingContext = this;
+            EntryLengthValidatorBehavior.BindingContext = ViewModel;
         }
 
         public AppointmentEditSummaryViewModel ViewModel
