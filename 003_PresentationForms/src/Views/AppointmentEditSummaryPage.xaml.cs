@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 using XLabs.Ioc;
 using Core.DomainServices;
 using ZXing.Net.Mobile.Forms;
-using Shared.Helpers;
 using Presentation.Forms.Resources;
 using Presentation.Forms.DependencyServices;
 
@@ -27,7 +26,7 @@ namespace Presentation.Forms.Views
             BindingContext = ViewModel;
             // Behaviors do not inherit the Editor's BindingContext, so the MaxLength binding needs
             // one set explicitly.
-            EntryLengthValidatorBehavior.BindingContext = this;
+            EntryLengthValidatorBehavior.BindingContext = ViewModel;
         }
 
         public AppointmentEditSummaryViewModel ViewModel
