@@ -26,6 +26,7 @@ namespace Xamarin.Forms
             Context = activity;
             Device.PlatformServices = new AndroidPlatformServices(Host.MainLooper);
             Device.Info = new AndroidDeviceInfo();
+            Ticker.SetDefault(new LooperTicker(Host.MainLooper));
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.Json;
 using AndroidHost;
 using BookTand.Tests.Harness;
 using Presentation.Forms.Resources;
@@ -21,7 +22,8 @@ namespace BookTand.Tests.Jobs
                 var picker = app.Find<Picker>();
                 app.WaitUntil(() => picker.Items.Count > 0, "the municipalities");
 
-                var expected = app.Server.State.Seed.Municipalities.Select(m => m.Name).OrderBy(n => n);
+                var seed = JsonDocument.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
+                var expected = seed.RootElement.GetProperty("Municipalities").EnumerateArray().Select(m => m.GetProperty("Name").GetString()).OrderBy(n => n);
                 Assert.Equal(expected, app.OnMainThread(() => picker.Items.OrderBy(n => n).ToList()));
                 Assert.Empty(app.ShownDialogs);
             }
