@@ -87,7 +87,7 @@ namespace BookTand.Tests.Harness
 
                 if (DateTime.UtcNow > end)
                 {
-                    throw new TimeoutException("Waited in vain for " + what + "; the page is " + CurrentPage?.GetType().Name + ".");
+                    throw new TimeoutException("Waited in vain for " + what + "; the page is " + CurrentPage?.GetType().Name + ", open dialogs: " + string.Join("; ", Host.Dialogs) + ".");
                 }
 
                 Thread.Sleep(20);
@@ -150,6 +150,11 @@ namespace BookTand.Tests.Harness
         public void Pick(DatePicker picker, DateTime date)
         {
             Touch(() => ((IElementController)picker).SetValueFromRenderer(DatePicker.DateProperty, date));
+        }
+
+        public void Toggle(Switch toggle)
+        {
+            Touch(() => ((IElementController)toggle).SetValueFromRenderer(Switch.IsToggledProperty, !toggle.IsToggled));
         }
 
         /// <summary>A tap on an enabled button clicks it; a disabled one does nothing.</summary>
