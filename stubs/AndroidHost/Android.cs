@@ -98,8 +98,6 @@ namespace Android.Content.PM
 
     public class PackageInfo
     {
-        public string PackageName { get; internal set; }
-
         public string VersionName { get; internal set; }
     }
 
@@ -116,7 +114,6 @@ namespace Android.Content.PM
 
             return new PackageInfo
             {
-                PackageName = packageName,
                 VersionName = package.GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion ?? package.GetName().Version.ToString()
             };
         }
@@ -291,18 +288,16 @@ namespace Android.Widget
 
 namespace Android.Graphics
 {
+    /// <summary>A font. The stand-in draws nothing, so the font file is not read.</summary>
     public class Typeface
     {
-        private Typeface(string assetPath)
+        private Typeface()
         {
-            AssetPath = assetPath;
         }
-
-        public string AssetPath { get; }
 
         public static Typeface CreateFromAsset(Android.Content.Res.AssetManager mgr, string path)
         {
-            return new Typeface(path);
+            return new Typeface();
         }
     }
 }

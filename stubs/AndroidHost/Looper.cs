@@ -25,7 +25,7 @@ namespace AndroidHost
             thread.Start();
         }
 
-        public SynchronizationContext SynchronizationContext { get; }
+        internal SynchronizationContext SynchronizationContext { get; }
 
         public bool IsCurrentThread => Thread.CurrentThread == thread;
 
