@@ -27,8 +27,16 @@ namespace BookTand.Tests.Harness
             Environment.SetEnvironmentVariable("SETTINGS_HOST_URL", Server.BaseUrl);
             Environment.SetEnvironmentVariable("BOOKTAND_DATA_DIR", dataDirectory);
             Host.DialogOpened += OnDialogOpened;
-            Host.Launch(typeof(Presentation.Forms.Droid.MainActivity).Assembly);
-            Host.WaitIdle(Timeout);
+            try
+            {
+                Host.Launch(typeof(Presentation.Forms.Droid.MainActivity).Assembly);
+                Host.WaitIdle(Timeout);
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
         }
 
         public StubServerHandle Server { get; }
