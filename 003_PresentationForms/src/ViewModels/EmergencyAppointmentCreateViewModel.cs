@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Core.DomainServices;
-using Infrastructure.DataAccess.Models;
 using Presentation.Forms.DataFormatters;
 using PropertyChanged;
 using Xamarin.Forms;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Core.DomainServices;
-using Infrastructure.DataAccess.Models;
 using PropertyChanged;
 using Xamarin.Forms;
 using XLabs.Ioc;

@@ -1,4 +1,4 @@
-namespace Infrastructure.DataAccess.Models
+namespace Presentation.Forms.ViewModels
 {
     /// <summary>
     /// A patient who may get an extra (emergency) appointment, with the checks made before booking.
