@@ -33,7 +33,8 @@ namespace Presentation.Forms.ViewModels
             Subject = message.Subject;
             Message = message.Text;
             DocumentNote = message.DocumentNote;
-            Date = message.Date;
+            // The backend gives UTC; the message shows Danish time.
+            Date = dateTimeFormatter.ConvertUtcToDanishTimeZone(message.Date);
             AttachmentName = message.AttachmentName;
             // The field, not the property, so loading a read message does not mark it again.
             read = message.Read;

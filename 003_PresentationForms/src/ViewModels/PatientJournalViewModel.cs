@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Core.DomainServices;
+using Presentation.Forms.DataFormatters;
 using PropertyChanged;
 using Xamarin.Forms;
 using XLabs.Ioc;
@@ -18,6 +19,7 @@ namespace Presentation.Forms.ViewModels
         public PatientJournalViewModel(PersonViewModel patient)
         {
             Repository = Resolver.Resolve<ITK2Repository>();
+            DateTimeFormatter = Resolver.Resolve<IDateTimeFormatter>();
             Patient = patient;
             RefreshCommand = new Command(InitializeData);
             InitializeData();
@@ -28,6 +30,7 @@ namespace Presentation.Forms.ViewModels
         public NotifyTaskCompletion<List<GroupedJournalEntryViewModel>> GroupedEntries { get; private set; }
 
         private ITK2Repository Repository { get; }
+        private IDateTimeFormatter DateTimeFormatter { get; }
 
         private void InitializeData()
         {
@@ -38,7 +41,8 @@ namespace Presentation.Forms.ViewModels
         {
             var entries = await Repository.GetJournalEntriesAsync(Patient.Id);
 
-            // Sorting before grouping keeps the entries of each year newest first as well.
+            // Sorting before grouping keeps the entries of each year newest first as well. The
+            // backend gives UTC; the entries show, and are grouped by, Danish time.
             return entries
                 .OrderByDescending(entry => entry.Created)
                 .Select(entry => new JournalEntryViewModel
@@ -46,7 +50,7 @@ namespace Presentation.Forms.ViewModels
                     Text = entry.Text,
                     StaffName = entry.StaffName,
                     StaffPosition = entry.StaffPosition,
-                    Date = entry.Created,
+                    Date = DateTimeFormatter.ConvertUtcToDanishTimeZone(entry.Created),
                     ReadTime = entry.ReadTime
                 })
                 .GroupBy(entry => entry.Year)

@@ -37,7 +37,7 @@ namespace Presentation.Forms.ViewModels
 
         private async Task<List<PersonViewModel>> LoadData()
         {
-            var persons = await Repository.GetPatientsAsync(UserSession.UserId, false);
+            var persons = await Repository.GetPatientsAsync(UserSession.UserId, true);
 
             // Id is kept as text, as the messages and journal calls take it.
             return persons.Select(person => new PersonViewModel

@@ -180,12 +180,6 @@ namespace Presentation.Forms.ViewModels
         {
             await ExceptionHandler.WrapWithExceptionHandlingAsync(async () =>
             {
-                if (IsSMSValidationRequired && !IsSmsCodeValidated)
-                {
-                    await DialogService.ShowMessageAsync("Mobilnummeret skal valideres med en sms-kode, før profilen kan gemmes.", AppResources.Common_ErrorTitle_ErrorMessage, AppResources.DialogService_PromptDialog_DefaultPositiveText);
-                    return;
-                }
-
                 var person = SelectedPerson;
                 string result;
                 using (LoadingManager.CreateLoadingScope())

@@ -14,18 +14,18 @@ namespace BookTand.Tests.ViewModels
         private readonly Doubles doubles = new Doubles();
 
         [Fact]
-        public async Task ProfileIsSavedOnlyAfterTheSmsCodeIsSentAndValidated()
+        public async Task TheSmsCodeIsSentForTheMobileNumberAndAWrongCodeIsRefused()
         {
-            doubles.Settings.Answers["get_SMSValidationRequired"] = args => true;
             doubles.Session.Answers["get_UserId"] = args => "7";
-            doubles.Answer<IList<Person>>("GetPatientsAsync", args => new List<Person> { new Person { Id = 8 }, new Person { Id = 7, Mobile = "12345678" } });
-            doubles.Answer("SendSmsCodeAsync", args => "success");
+            doubles.Answer<IList<Person>>("GetPatientsAsync", args => new List<Person> { new Person { Id = 8 }, new Person { Id = 7, Mobile = "12" } });
+            doubles.Answer("SendSmsCodeAsync", args => (string)args[1] == "12" ? "For kort" : "success");
             doubles.Answer("ValidateSmsCodeAsync", args => (string)args[2] == "1234");
-            doubles.Answer("SaveProfileAsync", args => "success");
             var profile = new ProfileViewModel(doubles.ExceptionHandler);
             await profile.LoadAsync();
 
-            profile.SaveSelectedProfileCommand.Execute(null);
+            profile.SendSmsCodeCommand.Execute(null);
+            Assert.False(profile.IsSmsCodeSent);
+            profile.SelectedPerson.Mobile = "12345678";
             profile.SendSmsCodeCommand.Execute(null);
             profile.SelectedPerson.MobileNumberValidationCode = "0000";
             profile.ValidateSmsCodeCommand.Execute(null);
@@ -33,16 +33,38 @@ namespace BookTand.Tests.ViewModels
             Assert.False(profile.IsSmsCodeValidated);
             profile.SelectedPerson.MobileNumberValidationCode = "1234";
             profile.ValidateSmsCodeCommand.Execute(null);
-            profile.SaveSelectedProfileCommand.Execute(null);
 
             Assert.True(profile.IsSmsCodeValidated);
-            Assert.Equal(
-                new[] { "GetPatientsAsync", "SendSmsCodeAsync", "ValidateSmsCodeAsync", "ValidateSmsCodeAsync", "SaveProfileAsync" },
-                doubles.Repository.Calls.Select(call => call.Name));
-            Assert.Equal(new object[] { 7, "12345678" }, doubles.Repository.Calls[1].Args);
-            var saved = (Person)doubles.Repository.Calls.Last().Args[0];
-            Assert.Equal(7, saved.Id);
-            Assert.True(saved.MobileNumberValidated);
+            Assert.False(profile.IsSmsCodeSent);
+            Assert.True(profile.SelectedPerson.MobileNumberValidated);
+            Assert.Equal(new object[] { 7, "12345678", "1234" }, doubles.Repository.Calls.Last().Args);
+            Assert.Equal(2, doubles.Dialogs.Calls.Count);
+        }
+
+        [Theory]
+        [InlineData("success", "Dine ændringer er gemt.")]
+        [InlineData("E-mail skal være udfyldt.", "E-mail skal være udfyldt.")]
+        public async Task SavingSendsTheChosenConsentAndShowsTheBackendsAnswer(string answer, string shown)
+        {
+            doubles.Answer<IList<Person>>("GetPatientsAsync", args => new List<Person>
+            {
+                new Person
+                {
+                    Id = 7,
+                    ConsentForParentChildRelation = GenereltSamtykkeValgMuligheder.ValgA,
+                    ConsentOptions = { [GenereltSamtykkeValgMuligheder.ValgA] = "A", [GenereltSamtykkeValgMuligheder.ValgB] = "B" }
+                }
+            });
+            doubles.Answer("SaveProfileAsync", args => answer);
+            var profile = new ProfileViewModel(doubles.ExceptionHandler);
+            await profile.LoadAsync();
+            Assert.Equal("A", profile.SelectedPerson.SelectedConsentOptionsViewModel.Name);
+
+            profile.SelectedPerson.SelectedConsentOptionsViewModel = profile.SelectedPerson.ConsentOptionsViewModels[1];
+            profile.SaveSelectedProfileCommand.Execute(null);
+
+            Assert.Equal(GenereltSamtykkeValgMuligheder.ValgB, ((Person)doubles.Repository.Calls.Last().Args[0]).ConsentForParentChildRelation);
+            Assert.Equal(shown, doubles.Dialogs.Calls.Single().Args[0]);
         }
 
         [Fact]
