@@ -64,6 +64,8 @@ namespace AndroidHost
         {
             var activityType = app.GetTypes().Single(t => t.GetCustomAttribute<Android.App.ActivityAttribute>()?.MainLauncher == true);
             Stop();
+            // As on Android, the app's documents folder is its private files folder.
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Directory.CreateDirectory(Path.Combine(DataDirectory, "files")).FullName);
             MainLooper = new Looper("main");
             MainLooper.UnhandledException += OnUnhandledException;
             MainLooper.WaitingForUser = () => Dialogs.Count > 0;

@@ -147,11 +147,14 @@ namespace Presentation.Forms.Business
             if (isLoggedIn)
             {
                 UpdateUserSettings(activationCode, municipalityDto);
+                MobileAppSettingsDto appSettingsDto = null;
                 if (AppVersionSettings.IsMunicipalityCompatibleWith27AndAboveCheck(municipalityDto.Tk2BackendVersion))
                 {
-                    MobileAppSettingsDto appSettingsDto = await TK2Repository.GetMobileAppSettingsAsync();
-                    AppVersionSettings.FillSettings(appSettingsDto, municipalityDto.Tk2BackendVersion);
+                    appSettingsDto = await TK2Repository.GetMobileAppSettingsAsync();
                 }
+
+                // Filled on every login, so a backend below 2.7 clears the flag a previous login set.
+                AppVersionSettings.FillSettings(appSettingsDto, municipalityDto.Tk2BackendVersion);
             }
         }
 
