@@ -36,7 +36,15 @@ namespace BookTand.Tests.Jobs
 
                 var login = app.WaitForPage<LoginPage>();
                 var viewModel = (LoginViewModel)login.BindingContext;
-                app.WaitUntil(() => viewModel.SelectedMunicipality?.Name == Sydby && viewModel.LogoImageSource.EndsWith("sydby_logo.png"), "the stored municipality and its logo");
+                app.WaitUntil(() => viewModel.SelectedMunicipality?.Name == Sydby, "the stored municipality");
+                Assert.Equal("SY7315", app.OnMainThread(() => viewModel.UserDto.ActivationCode));
+
+                app.Pick(app.Find<Picker>(), "Nordby Kommune");
+                app.WaitUntil(() => viewModel.LogoImageSource.EndsWith("nordby_logo.png"), "the logo of Nordby");
+                Assert.Null(app.OnMainThread(() => viewModel.UserDto.ActivationCode));
+                Assert.Equal(Color.FromHex("#1F5F8B"), app.OnMainThread(() => Application.Current.Resources["BackgroundColor"]));
+                app.Pick(app.Find<Picker>(), Sydby);
+                app.WaitUntil(() => viewModel.LogoImageSource.EndsWith("sydby_logo.png"), "the logo of Sydby");
                 Assert.Equal("SY7315", app.OnMainThread(() => viewModel.UserDto.ActivationCode));
                 Assert.Equal(Color.FromHex("#7B2D26"), app.OnMainThread(() => Application.Current.Resources["BackgroundColor"]));
                 Assert.Equal(Color.FromHex("#A93226"), app.OnMainThread(() => Application.Current.Resources["ButtonBackgroundColor"]));
