@@ -41,7 +41,8 @@ namespace Server
 
         Person Me => m.Persons.First(p => p.Id == account.PersonId);
 
-        IEnumerable<PersonFamilyRelation> MyRelations => Me.FamilyRelations ?? new List<PersonFamilyRelation>();
+        /// <summary>The relations to the account's children; a young person's relations to those with custody open nothing.</summary>
+        IEnumerable<PersonFamilyRelation> MyRelations => (Me.FamilyRelations ?? new List<PersonFamilyRelation>()).Where(r => m.Persons.First(p => p.Id == r.FamilyMemberId).IsAgeUnder18);
 
         Person Visible(int id, bool journal = false)
         {
@@ -343,6 +344,19 @@ namespace Server
             {
                 person.ConsentForParentChildRelation = sent.ConsentForParentChildRelation;
                 person.IsConsentSet = true;
+            }
+            // A young person's own profile decides whether those with custody see the journal and documents:
+            // his relation to each of them and theirs to him.
+            if (person == Me && person.IsAge15OrAboveAndUnder18)
+            {
+                foreach (var sentRelation in sent.FamilyRelations ?? new List<PersonFamilyRelation>())
+                {
+                    foreach (var relation in m.Persons.SelectMany(p => p.FamilyRelations ?? new List<PersonFamilyRelation>()).Where(r =>
+                        r.RelatedToId == person.Id && r.Id == sentRelation.Id || r.RelatedToId == sentRelation.FamilyMemberId && r.FamilyMemberId == person.Id))
+                    {
+                        relation.AllowAccessToJournalAndDocuments = sentRelation.AllowAccessToJournalAndDocuments;
+                    }
+                }
             }
             return Success;
         }
