@@ -74,7 +74,8 @@ namespace Presentation.Forms.ViewModels
                     PersonelName = need.PersonelName,
                     IsConsentSet = need.IsConsentSet,
                     ShowConsentInfoOnBookingConfirmation = need.ShowConsentInfoOnBookingConfirmation,
-                    IsHealthSchemeTooOld = need.IsHealthSchemeTooOld
+                    IsHealthSchemeTooOld = need.IsHealthSchemeTooOld,
+                    RequiresConfirmation = need.RequiresConfirmation
                 }).ToList();
             }
             else
