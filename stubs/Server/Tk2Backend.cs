@@ -188,7 +188,7 @@ namespace Server
         {
             var a = Mine(appointmentId);
             var slots = Slots(Clinic(a.ClinicId), date, a.LengthInMinutes, Visible(a.PersonId), a.MeetingDescription, a.MeetingCode);
-            slots.ForEach(s => { s.Comment = a.Comment; s.MaxMoveExceeded = a.MaxMoveExceeded; });
+            slots.ForEach(s => s.MaxMoveExceeded = a.MaxMoveExceeded);
             return slots;
         }
 
