@@ -86,6 +86,10 @@ namespace BookTand.Tests.Jobs
                 var create = OpenCreate(app, needs, "Fluorbehandling");
                 var slot = PickFirstSlot(app, () => create.ViewModel.AvailableAppointments);
                 app.WaitForPage<AppointmentCreateSummaryPage>();
+                app.Tap(app.Find<Image>(i => i.GestureRecognizers.Count > 0));
+                // The municipality's consent text, in the device's language.
+                Assert.StartsWith("Sydby", app.WaitForDialog().Message);
+                app.Answer(AppResources.DialogService_PromptDialog_DefaultPositiveText);
                 app.Type(app.Find<Editor>("commentEntry"), "Efter skole");
                 app.Tap(app.Find<Button>("CreateButton"));
                 app.Answer(AppResources.AppointmentEditSummaryPage_Confirm_ButtonText);
