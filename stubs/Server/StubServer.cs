@@ -10,7 +10,8 @@
 // Seeded users (CPR number / password / activation code):
 //     Sydby Kommune (TK2 2.8): Mette Hansen 0505821234 / Sydby2024 / SY7315, all rights, mother of
 //         Emma (9) and Oliver (16, journal not shared); Lars Jensen 1709891234 / Sydby2024 / SY9902,
-//         reminders and profile rights only
+//         reminders and profile rights only; Oliver Hansen 1208081234 / Sydby2024 / SY4417, no
+//         appointment rights
 //     Nordby Kommune (TK2 2.6): Anne Nielsen 1203901234 / Nordby2024 / NB4821
 //
 // Settings API (X-ApiKey must be the seed's ApiKey, the key the app sends; 401 otherwise):

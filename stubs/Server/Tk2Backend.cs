@@ -265,7 +265,8 @@ namespace Server
             return Success;
         }
 
-        public object HealthSchemes(int userId) => Family(userId, false);
+        public object HealthSchemes(int userId) =>
+            account.AccessFlags.HasFlag(AccessLevel.HealthScheme) ? Family(userId, false) : new List<Person>();
 
         public object AllowAccessToJournalDocumentsAndHealthScheme(int userId, int personId)
         {

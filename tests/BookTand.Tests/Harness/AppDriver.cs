@@ -15,7 +15,7 @@ namespace BookTand.Tests.Harness
     /// Android host stand-in, with a fresh data folder; then acts as a user on the pages the app shows.
     /// Every action waits until the app's main thread is idle again.
     /// </summary>
-    public sealed class AppDriver : IDisposable
+    public sealed partial class AppDriver : IDisposable
     {
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
         private readonly List<Dialog> shownDialogs = new List<Dialog>();
