@@ -55,7 +55,8 @@ namespace BookTand.Tests.Jobs
         {
             using (var app = AppDriver.Start())
             {
-                var clinics = OpenContactPage(app, "1404091234", "Sydby2024", "SY5518");
+                app.Server.State.Seed.Municipalities.Single(m => m.Name == "Sydby Kommune").Users.Single(u => u.CprNumber == "1709891234").AccessFlags = AccessLevel.None;
+                var clinics = OpenContactPage(app, "1709891234", "Sydby2024", "SY9902");
 
                 Assert.True(app.Find<Label>(l => l.Text == AppResources.Common_AccessLevel_MessageText).IsVisible);
                 Assert.Empty(app.Rows(clinics));
@@ -64,9 +65,8 @@ namespace BookTand.Tests.Jobs
 
         private static ListView OpenContactPage(AppDriver app, string cprNumber, string password, string activationCode)
         {
-            app.LogIn("Sydby Kommune", cprNumber, password, activationCode);
-            app.OpenMenu("Kontakt");
-            var page = app.WaitForPage<ContactPage>();
+            app.LogInAsNewUser("Sydby Kommune", cprNumber, password, activationCode);
+            var page = app.OpenFromMenu<ContactPage>("Kontakt");
             app.WaitUntil(() => page.ViewModel.IsLoaded, "the contact page's content");
             return app.Find<ListView>();
         }

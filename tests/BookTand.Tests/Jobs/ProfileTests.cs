@@ -17,7 +17,7 @@ namespace BookTand.Tests.Jobs
         [Fact]
         public void AChangedProfileIsSavedAtTheBackendAndShownWhenComingBack()
         {
-            using (var app = OpenEmmasProfile())
+            using (var app = LogInAsMetteAtEmmasProfile())
             {
                 app.Tap(app.FindButton("Læs mere"));
                 var info = app.WaitForDialog();
@@ -43,7 +43,7 @@ namespace BookTand.Tests.Jobs
         [Fact]
         public void TheSmsCodeTheBackendMadeValidatesTheMobileNumberAndOtherCodesAreRefused()
         {
-            using (var app = OpenEmmasProfile())
+            using (var app = LogInAsMetteAtEmmasProfile())
             {
                 var codeEntry = app.Find<Entry>(e => e.Placeholder == "Sms kode");
                 var mobile = app.Find<Entry>(e => e.Placeholder == "Mobil");
@@ -81,14 +81,12 @@ namespace BookTand.Tests.Jobs
             {
                 using (var app = AppDriver.Start())
                 {
-                    app.LogIn("Sydby Kommune", "0505821234", "Sydby2024", "SY7315");
-                    app.OpenMenu("Profil");
-                    var page = app.WaitForPage<ProfilePage>();
+                    app.LogInAsNewUser("Sydby Kommune", "0505821234", "Sydby2024", "SY7315");
+                    var page = app.OpenFromMenu<ProfilePage>("Profil");
                     app.WaitUntil(() => page.ViewModel.IsLoaded, "the profile");
 
                     Assert.True(app.Find<Label>(l => l.Text == AppResources.Common_MessagesAndJounalDisabled_LabelText).IsVisible);
-                    var persons = app.Find<Picker>();
-                    Assert.False(app.OnMainThread(() => ((View)persons.Parent).IsVisible));
+                    Assert.False(app.Shows(app.Find<Picker>()));
                     Assert.Empty(app.CurrentPage.ToolbarItems);
                 }
             }
@@ -99,18 +97,17 @@ namespace BookTand.Tests.Jobs
         }
 
         /// <summary>Mette's daughter Emma: consent options, mobile number not validated.</summary>
-        private static AppDriver OpenEmmasProfile()
+        private static AppDriver LogInAsMetteAtEmmasProfile()
         {
             var app = AppDriver.Start();
-            app.LogIn("Sydby Kommune", "0505821234", "Sydby2024", "SY7315");
-            app.OpenMenu("Profil");
-            PickEmma(app);
+            app.LogInAsNewUser("Sydby Kommune", "0505821234", "Sydby2024", "SY7315");
+            OpenProfileOfEmma(app);
             return app;
         }
 
-        private static void PickEmma(AppDriver app)
+        private static void OpenProfileOfEmma(AppDriver app)
         {
-            var page = app.WaitForPage<ProfilePage>();
+            var page = app.OpenFromMenu<ProfilePage>("Profil");
             app.WaitUntil(() => page.ViewModel.IsLoaded, "the persons");
             app.Pick(app.Find<Picker>(), "Emma Hansen");
         }
@@ -118,10 +115,8 @@ namespace BookTand.Tests.Jobs
         /// <summary>Leaves the profile for the contact page and opens it again: a new page, loaded from the backend.</summary>
         private static void ComeBack(AppDriver app)
         {
-            app.OpenMenu("Kontakt");
-            app.WaitForPage<ContactPage>();
-            app.OpenMenu("Profil");
-            PickEmma(app);
+            app.OpenFromMenu<ContactPage>("Kontakt");
+            OpenProfileOfEmma(app);
         }
 
         private static Switch SwitchOf(AppDriver app, string label)
