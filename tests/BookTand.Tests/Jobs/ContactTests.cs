@@ -34,7 +34,7 @@ namespace BookTand.Tests.Jobs
         }
 
         [Theory]
-        [InlineData("Læs mere på https://sydby.example/tandpleje eller http://sydby.example/klinikker.", "http://sydby.example/klinikker.")]
+        [InlineData("Læs mere på https://sydby.example/tandpleje eller http://sydby.example/klinikker om klinikkerne", "http://sydby.example/klinikker")]
         [InlineData("Ring til os på 75 11 22 33.", null)]
         public void TappingTheMessageOpensItsFirstHttpLinkElseItsFirstHttpsLink(string message, string opened)
         {
