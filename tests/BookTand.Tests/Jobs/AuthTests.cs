@@ -30,7 +30,7 @@ namespace BookTand.Tests.Jobs
         {
             using (var app = AppDriver.Start())
             {
-                Register(app, Sydby, "0505821234", "Sydby2024", "SY7315");
+                app.LogInAsNewUser(Sydby, "0505821234", "Sydby2024", "SY7315");
                 LogOut(app);
                 app.Restart();
 
@@ -70,7 +70,7 @@ namespace BookTand.Tests.Jobs
         {
             using (var app = AppDriver.Start())
             {
-                Register(app, Sydby, "0505821234", "Sydby2024", "SY7315");
+                app.LogInAsNewUser(Sydby, "0505821234", "Sydby2024", "SY7315");
                 var front = app.WaitForPage<FrontPage>();
 
                 app.Tap(app.OnMainThread(() => front.ToolbarItems.Single()));
@@ -134,7 +134,7 @@ namespace BookTand.Tests.Jobs
                 app.Tap(app.FindButton(AppResources.Loginpage_ForgotPassword_ButtonText));
                 AssertDialog(app, AppResources.LoginPage_ForgotPassword_DialogMessage);
 
-                Register(app, Sydby, "0505821234", "Sydby2024", "SY7315");
+                app.LogInAsNewUser(Sydby, "0505821234", "Sydby2024", "SY7315");
                 LogOut(app);
                 LogIn(app, "0505821234", "Sydby2025");
                 AssertDialog(app, AppResources.Common_UsernamePassword_ErrorMessage);
@@ -155,7 +155,7 @@ namespace BookTand.Tests.Jobs
             };
             using (var app = AppDriver.Start())
             {
-                Register(app, Sydby, "0505821234", "Sydby2024", "SY7315");
+                app.LogInAsNewUser(Sydby, "0505821234", "Sydby2024", "SY7315");
                 try
                 {
                     foreach (var (status, dialog, journalAndMessages) in cases)
@@ -185,11 +185,11 @@ namespace BookTand.Tests.Jobs
         {
             using (var app = AppDriver.Start())
             {
-                Register(app, Sydby, "0505821234", "Sydby2024", "SY7315");
+                app.LogInAsNewUser(Sydby, "0505821234", "Sydby2024", "SY7315");
                 Assert.Contains("Helbredsskema", MenuTitles(app));
                 LogOut(app);
 
-                Register(app, "Nordby Kommune", "1203901234", "Nordby2024", "NB4821");
+                app.LogInAsNewUser("Nordby Kommune", "1203901234", "Nordby2024", "NB4821");
 
                 Assert.False(Resolver.Resolve<IAppVersionSettings>().IsMunicipalityCompatibleWith27AndAbove);
                 Assert.DoesNotContain("Helbredsskema", MenuTitles(app));
@@ -205,7 +205,7 @@ namespace BookTand.Tests.Jobs
             {
                 using (var app = AppDriver.Start())
                 {
-                    Register(app, Sydby, "0505821234", "Sydby2024", "SY7315");
+                    app.LogInAsNewUser(Sydby, "0505821234", "Sydby2024", "SY7315");
                     for (var i = 0; i < 4; i++)
                     {
                         Thread.Sleep(1000);
@@ -230,7 +230,7 @@ namespace BookTand.Tests.Jobs
             {
                 using (var app = AppDriver.Start())
                 {
-                    Register(app, Sydby, "0505821234", "Sydby2024", "SY7315");
+                    app.LogInAsNewUser(Sydby, "0505821234", "Sydby2024", "SY7315");
                     Host.SendToBackground();
                     Thread.Sleep(500);
                     Host.BringToForeground();
@@ -323,19 +323,6 @@ namespace BookTand.Tests.Jobs
             var picker = app.Find<Picker>();
             app.WaitUntil(() => picker.Items.Count > 0, "the municipalities");
             return register;
-        }
-
-        /// <summary>Registers through the login and register pages, which logs in and shows the front page.</summary>
-        private static void Register(AppDriver app, string municipality, string cprNumber, string password, string activationCode)
-        {
-            OpenRegisterPage(app);
-            app.Pick(app.Find<Picker>(), municipality);
-            app.Type(Field(app, AppResources.Common_User_Placeholder), cprNumber);
-            app.Type(Field(app, AppResources.Common_Password_Placeholder), password);
-            app.Type(Field(app, AppResources.Common_ActivationCode_Placeholder), activationCode);
-            app.Toggle(app.Find<Switch>());
-            app.Tap(app.FindButton(AppResources.LoginPage_Login_ButtonText));
-            app.WaitForPage<FrontPage>();
         }
 
         /// <summary>Logs in on the login page with its stored municipality and activation code.</summary>
