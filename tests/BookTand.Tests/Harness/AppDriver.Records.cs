@@ -10,23 +10,36 @@ namespace BookTand.Tests.Harness
     {
         /// <summary>
         /// Logs a new user in as the README's start shows it: from the login page through registration (the
-        /// activation code is typed there, the fingerprint authenticates), on to the front page.
+        /// activation code is typed there, the fingerprint authenticates), on to the front page. With
+        /// confirmDialogs, each dialog the login opens on the way (such as a failed fingerprint's) is confirmed.
         /// </summary>
-        public void LogInAsNewUser(string municipality, string cprNumber, string password, string activationCode)
+        public void LogInAsNewUser(string municipality, string cprNumber, string password, string activationCode, bool confirmDialogs = false)
         {
-            WaitForPage<LoginPage>();
-            Tap(FindButton(AppResources.Loginpage_Register_ButtonText));
-            WaitForPage<RegisterPage>();
-            var picker = Find<Picker>();
-            WaitUntil(() => picker.Items.Count > 0, "the municipalities");
-            Pick(picker, municipality);
+            OpenRegisterPage();
+            Pick(Find<Picker>(), municipality);
             var entries = OnMainThread(() => CurrentPage.Descendants().OfType<Entry>().ToList());
             Type(entries[0], cprNumber);
             Type(entries[1], password);
             Type(entries[2], activationCode);
             Toggle(Find<Switch>());
             Tap(FindButton(AppResources.LoginPage_Login_ButtonText));
+            while (confirmDialogs && !(CurrentPage is FrontPage))
+            {
+                Answer(AppResources.Common_Confirm_ButtonText);
+            }
+
             WaitForPage<FrontPage>();
+        }
+
+        /// <summary>Taps register on the login page; gives the register page once its municipalities are loaded.</summary>
+        public RegisterPage OpenRegisterPage()
+        {
+            WaitForPage<LoginPage>();
+            Tap(FindButton(AppResources.Loginpage_Register_ButtonText));
+            var register = WaitForPage<RegisterPage>();
+            var picker = Find<Picker>();
+            WaitUntil(() => picker.Items.Count > 0, "the municipalities");
+            return register;
         }
 
         /// <summary>Picks the entry of the main page's menu with that title; its page opens in the detail.</summary>

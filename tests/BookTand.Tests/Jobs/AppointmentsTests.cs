@@ -45,8 +45,7 @@ namespace BookTand.Tests.Jobs
                 app.Type(app.Find<Editor>("commentEntry"), "Kommer med bus");
                 app.Tap(app.FindButton(AppResources.AppointmentEditSummaryPage_Confirm_ButtonText));
                 app.Answer(AppResources.AppointmentEditSummaryPage_Confirm_ButtonText);
-                Assert.Equal(AppResources.AppointmentEditSummaryPage_AppointmentChanged_DialogMessage + slot.DateString, app.WaitForDialog().Message);
-                app.Answer(AppResources.DialogService_PromptDialog_DefaultPositiveText);
+                AssertDialog(app, AppResources.AppointmentEditSummaryPage_AppointmentChanged_DialogMessage + slot.DateString);
 
                 WaitForAppointments(app);
                 var moved = Appointments(app).Single(a => a.PatientName == "Emma Hansen");
@@ -65,8 +64,7 @@ namespace BookTand.Tests.Jobs
                 app.Tap(app.FindButton(AppResources.AppointmentDetailsPage_Cancel_ButtonText));
                 app.WaitForPage<AppointmentCancelSummaryPage>();
                 app.Tap(app.FindButton(AppResources.AppointmentCancelSummaryPage_ConfirmCancel_ButtonText));
-                Assert.Equal(AppResources.AppointmentCancelSummaryPage_AppointmentCancellation_DialogMessage, app.WaitForDialog().Message);
-                app.Answer(AppResources.DialogService_PromptDialog_DefaultPositiveText);
+                AssertDialog(app, AppResources.AppointmentCancelSummaryPage_AppointmentCancellation_DialogMessage);
 
                 WaitForAppointments(app);
                 Assert.DoesNotContain(Appointments(app), a => a.PatientName == "Emma Hansen");
@@ -93,11 +91,9 @@ namespace BookTand.Tests.Jobs
                 app.Type(app.Find<Editor>("commentEntry"), "Efter skole");
                 app.Tap(app.Find<Button>("CreateButton"));
                 app.Answer(AppResources.AppointmentEditSummaryPage_Confirm_ButtonText);
-                Assert.Equal(AppResources.AppointmentCreateSummaryPage_AppointmentCreated_DialogMessage + slot.DateString, app.WaitForDialog().Message);
-                app.Answer(AppResources.DialogService_PromptDialog_DefaultPositiveText);
+                AssertDialog(app, AppResources.AppointmentCreateSummaryPage_AppointmentCreated_DialogMessage + slot.DateString);
                 // The need asks for the consent info after booking.
-                Assert.Equal(AppResources.AppointmentCreatePage_ShowConsentInfoOnBookingConfirmation_DialogText, app.WaitForDialog().Message);
-                app.Answer(AppResources.Common_Confirm_ButtonText);
+                AssertDialog(app, AppResources.AppointmentCreatePage_ShowConsentInfoOnBookingConfirmation_DialogText, AppResources.Common_Confirm_ButtonText);
 
                 WaitForAppointments(app);
                 Assert.Contains(Appointments(app), a => a.PatientName == "Emma Hansen" && a.DateString == slot.DateString && a.Comment == "Efter skole");
@@ -123,8 +119,7 @@ namespace BookTand.Tests.Jobs
                 app.WaitForPage<EmergencyAppointmentCreateSummaryPage>();
                 app.Tap(app.FindButton(AppResources.AppointmentCreateSummaryPage_ConfirmAppointment_ButtonText));
                 app.Answer(AppResources.AppointmentEditSummaryPage_Confirm_ButtonText);
-                Assert.Equal(AppResources.AppointmentCreateSummaryPage_AppointmentCreated_DialogMessage + slot.DateString, app.WaitForDialog().Message);
-                app.Answer(AppResources.DialogService_PromptDialog_DefaultPositiveText);
+                AssertDialog(app, AppResources.AppointmentCreateSummaryPage_AppointmentCreated_DialogMessage + slot.DateString);
 
                 WaitForAppointments(app);
                 Assert.Contains(Appointments(app), a => a.PatientName == "Emma Hansen" && a.DateString == slot.DateString && a.MeetingDescription == "Ekstra tid (akut)");
@@ -142,8 +137,7 @@ namespace BookTand.Tests.Jobs
                 LogInAndOpenAppointments(app);
                 var details = OpenDetails(app, patient);
                 app.Tap(app.FindButton(AppResources.AppointmentDetailsPage_Edit_ButtonText));
-                Assert.Equal(AppResources.ResourceManager.GetString(editMessage), app.WaitForDialog().Message);
-                app.Answer(AppResources.Common_Confirm_ButtonText);
+                AssertDialog(app, AppResources.ResourceManager.GetString(editMessage), AppResources.Common_Confirm_ButtonText);
                 Assert.Same(details, app.CurrentPage);
 
                 app.WaitUntil(() => details.ViewModel.IsCancelable, "the backend's cancel setting");
@@ -153,8 +147,7 @@ namespace BookTand.Tests.Jobs
                     app.Tap(app.FindButton(AppResources.AppointmentCancelSummaryPage_ConfirmCancel_ButtonText));
                 }
 
-                Assert.Equal(AppResources.Common_IsEditable_DialogMessage, app.WaitForDialog().Message);
-                app.Answer(AppResources.DialogService_PromptDialog_DefaultPositiveText);
+                AssertDialog(app, AppResources.Common_IsEditable_DialogMessage);
                 Assert.Equal(3, app.Server.State.Seed.Municipalities[1].Appointments.Count);
             }
         }
@@ -244,24 +237,16 @@ namespace BookTand.Tests.Jobs
 
         private static AppointmentsPage LogInAndOpenAppointments(AppDriver app, string municipality = "Sydby Kommune", string cprNumber = "0505821234", string password = "Sydby2024", string activationCode = "SY7315")
         {
-            // A new user logs in by registering with the activation code.
-            app.WaitForPage<LoginPage>();
-            app.Tap(app.FindButton(AppResources.Loginpage_Register_ButtonText));
-            app.WaitForPage<RegisterPage>();
-            var picker = app.Find<Picker>();
-            app.WaitUntil(() => picker.Items.Count > 0, "the municipalities");
-            app.Pick(picker, municipality);
-            var entries = app.OnMainThread(() => app.CurrentPage.Descendants().OfType<Entry>().ToList());
-            app.Type(entries[0], cprNumber);
-            app.Type(entries[1], password);
-            app.Type(entries[2], activationCode);
-            app.Toggle(app.Find<Switch>());
-            app.Tap(app.FindButton(AppResources.LoginPage_Login_ButtonText));
-            app.WaitForPage<FrontPage>();
-
-            var menu = app.OnMainThread(() => ((MasterPage)((MasterDetailPage)Xamarin.Forms.Application.Current.MainPage).Master).MenuListView);
-            app.TapRow(menu, app.Rows(menu).Cast<MasterPageItemViewModel>().Single(i => i.TargetType == typeof(AppointmentsPage)));
+            app.LogInAsNewUser(municipality, cprNumber, password, activationCode);
+            app.OpenFromMenu<AppointmentsPage>(AppResources.AppointmentsPage_Appointments_PageTitle);
             return WaitForAppointments(app);
+        }
+
+        /// <summary>Checks the message of the oldest open dialog and presses the button, by default the positive one.</summary>
+        private static void AssertDialog(AppDriver app, string message, string button = null)
+        {
+            Assert.Equal(message, app.WaitForDialog().Message);
+            app.Answer(button ?? AppResources.DialogService_PromptDialog_DefaultPositiveText);
         }
 
         private static AppointmentsPage WaitForAppointments(AppDriver app)

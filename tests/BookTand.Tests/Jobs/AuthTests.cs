@@ -89,7 +89,7 @@ namespace BookTand.Tests.Jobs
             PermissionsImplementation.Statuses.Clear();
             using (var app = AppDriver.Start())
             {
-                OpenRegisterPage(app);
+                app.OpenRegisterPage();
                 app.Pick(app.Find<Picker>(), Sydby);
                 app.Type(Field(app, AppResources.Common_User_Placeholder), "0505821234");
                 app.Type(Field(app, AppResources.Common_Password_Placeholder), "Sydby2024");
@@ -120,19 +120,15 @@ namespace BookTand.Tests.Jobs
             using (var app = AppDriver.Start())
             {
                 OpenLoginPage(app);
-                app.Tap(app.FindButton(AppResources.LoginPage_Login_ButtonText));
-                AssertDialog(app, Required(AppResources.Common_Municipality_Placeholder));
+                var login = app.FindButton(AppResources.LoginPage_Login_ButtonText);
+                TapAndAssertDialog(app, login, Required(AppResources.Common_Municipality_Placeholder));
                 app.Pick(app.Find<Picker>(), Sydby);
-                app.Tap(app.FindButton(AppResources.LoginPage_Login_ButtonText));
-                AssertDialog(app, Required(AppResources.Common_User_Placeholder));
+                TapAndAssertDialog(app, login, Required(AppResources.Common_User_Placeholder));
                 app.Type(app.Find<Entry>("usernameEntry"), "0505821234");
-                app.Tap(app.FindButton(AppResources.LoginPage_Login_ButtonText));
-                AssertDialog(app, Required(AppResources.Common_Password_Placeholder));
+                TapAndAssertDialog(app, login, Required(AppResources.Common_Password_Placeholder));
                 app.Type(app.Find<Entry>("passwordEntry"), "Sydby2024");
-                app.Tap(app.FindButton(AppResources.LoginPage_Login_ButtonText));
-                AssertDialog(app, AppResources.Common_ActivationCode_DialogMessage);
-                app.Tap(app.FindButton(AppResources.Loginpage_ForgotPassword_ButtonText));
-                AssertDialog(app, AppResources.LoginPage_ForgotPassword_DialogMessage);
+                TapAndAssertDialog(app, login, AppResources.Common_ActivationCode_DialogMessage);
+                TapAndAssertDialog(app, app.FindButton(AppResources.Loginpage_ForgotPassword_ButtonText), AppResources.LoginPage_ForgotPassword_DialogMessage);
 
                 app.LogInAsNewUser(Sydby, "0505821234", "Sydby2024", "SY7315");
                 LogOut(app);
@@ -200,54 +196,36 @@ namespace BookTand.Tests.Jobs
         [Fact]
         public void TouchesKeepTheUserLoggedInUntilTheMaximumTimePassesWithoutOne()
         {
-            SharedConfigurationFactory.InactivityMinutesBeforeLogout = TimeSpan.FromSeconds(3);
-            try
+            LoggedInWithThreeSecondsBeforeLogout(app =>
             {
-                using (var app = AppDriver.Start())
+                for (var i = 0; i < 4; i++)
                 {
-                    app.LogInAsNewUser(Sydby, "0505821234", "Sydby2024", "SY7315");
-                    for (var i = 0; i < 4; i++)
-                    {
-                        Thread.Sleep(1000);
-                        Host.Touch(() => { });
-                    }
-
-                    Assert.IsType<FrontPage>(app.CurrentPage);
-                    app.WaitForPage<LoginPage>();
+                    Thread.Sleep(1000);
+                    Host.Touch(() => { });
                 }
-            }
-            finally
-            {
-                SharedConfigurationFactory.InactivityMinutesBeforeLogout = TimeSpan.FromMinutes(5);
-            }
+
+                Assert.IsType<FrontPage>(app.CurrentPage);
+                app.WaitForPage<LoginPage>();
+            });
         }
 
         [Fact]
         public void ResumingAfterTheMaximumTimeAwayLogsOut()
         {
-            SharedConfigurationFactory.InactivityMinutesBeforeLogout = TimeSpan.FromSeconds(3);
-            try
+            LoggedInWithThreeSecondsBeforeLogout(app =>
             {
-                using (var app = AppDriver.Start())
-                {
-                    app.LogInAsNewUser(Sydby, "0505821234", "Sydby2024", "SY7315");
-                    Host.SendToBackground();
-                    Thread.Sleep(500);
-                    Host.BringToForeground();
-                    Host.WaitIdle();
-                    Assert.IsType<FrontPage>(app.CurrentPage);
+                Host.SendToBackground();
+                Thread.Sleep(500);
+                Host.BringToForeground();
+                Host.WaitIdle();
+                Assert.IsType<FrontPage>(app.CurrentPage);
 
-                    Host.SendToBackground();
-                    Thread.Sleep(3200);
-                    Host.BringToForeground();
-                    Host.WaitIdle();
-                    Assert.IsType<LoginPage>(app.CurrentPage);
-                }
-            }
-            finally
-            {
-                SharedConfigurationFactory.InactivityMinutesBeforeLogout = TimeSpan.FromMinutes(5);
-            }
+                Host.SendToBackground();
+                Thread.Sleep(3200);
+                Host.BringToForeground();
+                Host.WaitIdle();
+                Assert.IsType<LoginPage>(app.CurrentPage);
+            });
         }
 
         [Fact]
@@ -255,22 +233,17 @@ namespace BookTand.Tests.Jobs
         {
             using (var app = AppDriver.Start())
             {
-                OpenRegisterPage(app);
+                app.OpenRegisterPage();
                 var register = app.FindButton(AppResources.LoginPage_Login_ButtonText);
-                app.Tap(register);
-                AssertDialog(app, Required(AppResources.Common_Municipality_Placeholder));
+                TapAndAssertDialog(app, register, Required(AppResources.Common_Municipality_Placeholder));
                 app.Pick(app.Find<Picker>(), Sydby);
-                app.Tap(register);
-                AssertDialog(app, Required(AppResources.Common_User_Placeholder));
+                TapAndAssertDialog(app, register, Required(AppResources.Common_User_Placeholder));
                 app.Type(Field(app, AppResources.Common_User_Placeholder), "0505821234");
-                app.Tap(register);
-                AssertDialog(app, Required(AppResources.Common_Password_Placeholder));
+                TapAndAssertDialog(app, register, Required(AppResources.Common_Password_Placeholder));
                 app.Type(Field(app, AppResources.Common_Password_Placeholder), "Sydby2024");
-                app.Tap(register);
-                AssertDialog(app, Required(AppResources.Common_ActivationCode_Placeholder));
+                TapAndAssertDialog(app, register, Required(AppResources.Common_ActivationCode_Placeholder));
                 app.Type(Field(app, AppResources.Common_ActivationCode_Placeholder), "SY7315");
-                app.Tap(register);
-                AssertDialog(app, AppResources.RegisterPage_ApproveTerms_ErrorMessage);
+                TapAndAssertDialog(app, register, AppResources.RegisterPage_ApproveTerms_ErrorMessage);
 
                 Assert.IsType<RegisterPage>(app.CurrentPage);
                 Assert.Null(Resolver.Resolve<ITK2UserSession>().UserId);
@@ -282,7 +255,7 @@ namespace BookTand.Tests.Jobs
         {
             using (var app = AppDriver.Start())
             {
-                var viewModel = (RegisterViewModel)OpenRegisterPage(app).BindingContext;
+                var viewModel = (RegisterViewModel)app.OpenRegisterPage().BindingContext;
                 TapCommand(app, viewModel.MunicipalityInfoCommand);
                 AssertDialog(app, AppResources.Common_MunicipalityInfo_DialogText);
                 TapCommand(app, viewModel.CprNoInfoCommand);
@@ -315,16 +288,6 @@ namespace BookTand.Tests.Jobs
             return login;
         }
 
-        private static RegisterPage OpenRegisterPage(AppDriver app)
-        {
-            OpenLoginPage(app);
-            app.Tap(app.FindButton(AppResources.Loginpage_Register_ButtonText));
-            var register = app.WaitForPage<RegisterPage>();
-            var picker = app.Find<Picker>();
-            app.WaitUntil(() => picker.Items.Count > 0, "the municipalities");
-            return register;
-        }
-
         /// <summary>Logs in on the login page with its stored municipality and activation code.</summary>
         private static void LogIn(AppDriver app, string cprNumber, string password)
         {
@@ -332,6 +295,24 @@ namespace BookTand.Tests.Jobs
             app.Type(app.Find<Entry>("usernameEntry"), cprNumber);
             app.Type(app.Find<Entry>("passwordEntry"), password);
             app.Tap(app.FindButton(AppResources.LoginPage_Login_ButtonText));
+        }
+
+        /// <summary>Runs the test logged in as Mette, with the maximum inactive time set to three seconds.</summary>
+        private static void LoggedInWithThreeSecondsBeforeLogout(Action<AppDriver> test)
+        {
+            SharedConfigurationFactory.InactivityMinutesBeforeLogout = TimeSpan.FromSeconds(3);
+            try
+            {
+                using (var app = AppDriver.Start())
+                {
+                    app.LogInAsNewUser(Sydby, "0505821234", "Sydby2024", "SY7315");
+                    test(app);
+                }
+            }
+            finally
+            {
+                SharedConfigurationFactory.InactivityMinutesBeforeLogout = TimeSpan.FromMinutes(5);
+            }
         }
 
         private static void LogOut(AppDriver app)
@@ -350,6 +331,12 @@ namespace BookTand.Tests.Jobs
         }
 
         private static string Required(string field) => string.Format(AppResources.Common_RequiredError_FormatString, field);
+
+        private static void TapAndAssertDialog(AppDriver app, Button button, string message)
+        {
+            app.Tap(button);
+            AssertDialog(app, message);
+        }
 
         private static void AssertDialog(AppDriver app, string message)
         {

@@ -203,22 +203,8 @@ namespace BookTand.Tests.Jobs
         private static ListView LogInAs(AppDriver app, string municipality)
         {
             var user = Seed(municipality).GetProperty("Users")[0];
-            app.WaitForPage<LoginPage>();
-            app.Tap(app.FindButton(AppResources.Loginpage_Register_ButtonText));
-            app.WaitForPage<RegisterPage>();
-            var picker = app.Find<Picker>();
-            app.WaitUntil(() => picker.Items.Count > 0, "the municipalities");
-            app.Pick(picker, municipality);
-            app.Type(app.Find<Entry>(e => e.Placeholder == AppResources.Common_User_Placeholder), user.GetProperty("CprNumber").GetString());
-            app.Type(app.Find<Entry>(e => e.Placeholder == AppResources.Common_Password_Placeholder), user.GetProperty("Password").GetString());
-            app.Type(app.Find<Entry>(e => e.Placeholder == AppResources.Common_ActivationCode_Placeholder), user.GetProperty("ActivationCode").GetString());
-            app.Toggle(app.Find<Switch>());
-            app.Tap(app.FindButton(AppResources.LoginPage_Login_ButtonText));
-            while (!(app.CurrentPage is FrontPage))
-            {
-                app.Answer(AppResources.Common_Confirm_ButtonText);
-            }
-
+            app.LogInAsNewUser(municipality, user.GetProperty("CprNumber").GetString(), user.GetProperty("Password").GetString(),
+                user.GetProperty("ActivationCode").GetString(), confirmDialogs: true);
             var list = app.Find<ListView>("remindersListView");
             app.WaitUntil(() => list.ItemsSource != null, "the reminders");
             return list;
