@@ -216,12 +216,12 @@ namespace BookTand.Tests.Harness
             });
         }
 
-        /// <summary>The items the list shows, groups flattened.</summary>
+        /// <summary>The items the list shows, groups flattened; none while it has no items source yet.</summary>
         public IReadOnlyList<object> Rows(ListView list)
         {
-            return OnMainThread(() => (list.IsGroupingEnabled
-                ? list.ItemsSource.Cast<IEnumerable>().SelectMany(g => g.Cast<object>())
-                : list.ItemsSource?.Cast<object>() ?? Enumerable.Empty<object>()).ToList());
+            return OnMainThread(() => ((list.IsGroupingEnabled
+                ? list.ItemsSource?.Cast<IEnumerable>().SelectMany(g => g.Cast<object>())
+                : list.ItemsSource?.Cast<object>()) ?? Enumerable.Empty<object>()).ToList());
         }
 
         public void Dispose()
