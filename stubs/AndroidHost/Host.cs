@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 
 namespace AndroidHost
 {
@@ -94,6 +95,143 @@ namespace AndroidHost
         public static void Touch(Action view)
         {
             MainLooper.Send(() => Activity.DispatchTouchEvent(new Android.Views.MotionEvent(view)));
+        }
+
+        /// <summary>The page on screen: the top modal page or the main page, inside navigation, tabbed and flyout pages. Read it on the main thread.</summary>
+        public static Page CurrentPage
+        {
+            get
+            {
+                var application = Xamarin.Forms.Application.Current;
+                var page = application?.NavigationProxy.ModalStack.LastOrDefault() ?? application?.MainPage;
+                while (page is IPageContainer<Page> || page is FlyoutPage)
+                {
+                    page = page is FlyoutPage flyoutPage ? flyoutPage.Detail : ((IPageContainer<Page>)page).CurrentPage;
+                }
+
+                return page;
+            }
+        }
+
+        /// <summary>
+        /// Draws the page as the device does (see FormsPlatform.Draw), so that its renderers show what the
+        /// screen shows. Call it on the main thread.
+        /// </summary>
+        public static void Draw(Page page) => FormsPlatform.Draw(page);
+
+        /// <summary>The text the label's renderer shows, since its page was last drawn.</summary>
+        public static string Shown(Label label) => FormsPlatform.Shown(label);
+
+        /// <summary>The rows the list shows, in order: each a cell, and with grouping each group's header cell before its rows.</summary>
+        public static IEnumerable<(Cell Cell, bool IsGroupHeader)> Rows(ListView list)
+        {
+            var rows = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+            return list.IsGroupingEnabled
+                ? Enumerable.Range(0, rows.Count).SelectMany(g => new[] { (rows.GetGroup(g).HeaderContent, true) }.Concat(rows.GetGroup(g).Select(cell => (cell, false))))
+                : rows.Select(cell => (cell, false));
+        }
+
+        /// <summary>Touches the text field and types the text into it.</summary>
+        public static void Type(InputView field, string text)
+        {
+            Touch(() => ((IElementController)field).SetValueFromRenderer(InputView.TextProperty, text));
+        }
+
+        /// <summary>Opens the picker and picks the item at that index.</summary>
+        public static void Pick(Picker picker, int index)
+        {
+            Touch(() => ((IElementController)picker).SetValueFromRenderer(Picker.SelectedIndexProperty, index));
+        }
+
+        public static void Pick(DatePicker picker, DateTime date)
+        {
+            Touch(() => ((IElementController)picker).SetValueFromRenderer(DatePicker.DateProperty, date));
+        }
+
+        public static void Toggle(Switch toggle)
+        {
+            Touch(() => ((IElementController)toggle).SetValueFromRenderer(Switch.IsToggledProperty, !toggle.IsToggled));
+        }
+
+        public static void Check(CheckBox box)
+        {
+            Touch(() => ((IElementController)box).SetValueFromRenderer(CheckBox.IsCheckedProperty, !box.IsChecked));
+        }
+
+        /// <summary>A tap on an enabled button clicks it; a disabled one does nothing.</summary>
+        public static void Tap(Button button)
+        {
+            Touch(() =>
+            {
+                if (button.IsEnabled)
+                {
+                    var controller = (IButtonController)button;
+                    controller.SendPressed();
+                    controller.SendReleased();
+                    controller.SendClicked();
+                }
+            });
+        }
+
+        public static void Tap(ToolbarItem item)
+        {
+            Touch(() => ((IMenuItemController)item).Activate());
+        }
+
+        /// <summary>A tap on a view with tap gestures, such as a label used as a link.</summary>
+        public static void Tap(View view)
+        {
+            Touch(() =>
+            {
+                foreach (var gesture in view.GestureRecognizers.OfType<TapGestureRecognizer>())
+                {
+                    gesture.SendTapped(view);
+                }
+            });
+        }
+
+        /// <summary>Taps the row of the list that shows the item.</summary>
+        public static void TapRow(ListView list, object item)
+        {
+            Touch(() =>
+            {
+                var rows = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+                if (list.IsGroupingEnabled)
+                {
+                    var (group, index) = rows.GetGroupAndIndexOfItem(item);
+                    list.NotifyRowTapped(group, index, rows.GetGroup(group)[index]);
+                }
+                else
+                {
+                    var index = rows.GetGlobalIndexOfItem(item);
+                    list.NotifyRowTapped(index, rows[index]);
+                }
+            });
+        }
+
+        /// <summary>The navigation bar's back arrow: pops the page on top of the innermost navigation page that has one below it. False when there is no back arrow.</summary>
+        public static bool Back()
+        {
+            var navigation = MainLooper.Invoke(() =>
+            {
+                var application = Xamarin.Forms.Application.Current;
+                NavigationPage found = null;
+                for (Page page = application.MainPage; page != null; page = (page as FlyoutPage)?.Detail ?? (page as IPageContainer<Page>)?.CurrentPage)
+                {
+                    if (page is NavigationPage navigationPage && navigationPage.StackDepth > 1)
+                    {
+                        found = navigationPage;
+                    }
+                }
+
+                return found;
+            });
+            if (navigation != null)
+            {
+                Touch(() => navigation.PopAsync());
+            }
+
+            return navigation != null;
         }
 
         /// <summary>The user leaves the app (home button): pause, stop.</summary>

@@ -291,7 +291,7 @@ namespace Xamarin.Forms.Platform.Android
             }
             else if (!(page is IPageContainer<Page>))
             {
-                CreateRenderers(page);
+                Draw(page);
             }
 
             Host.RaisePageAppeared(page);
@@ -307,18 +307,49 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
-        private static void CreateRenderers(Page page)
+        /// <summary>
+        /// Draws the page as the device does with each frame: every view on it, list headers and rows
+        /// included, has its renderer, and then the page is laid out on the screen, and each list's header
+        /// and rows across its width, so that the renderers hear the views' bounds change.
+        /// </summary>
+        internal static void Draw(Page page)
         {
-            foreach (var element in page.Descendants().OfType<VisualElement>())
+            var width = Device.Info.ScaledScreenSize.Width;
+            var laidOut = new List<(VisualElement Element, Rectangle Bounds)> { (page, new Rectangle(Point.Zero, Device.Info.ScaledScreenSize)) };
+            for (var i = 0; i < laidOut.Count; i++)
             {
-                if (!Renderers.TryGetValue(element, out _)
-                    && Registrar.Registered.GetHandlerTypeForObject(element) is System.Type type
-                    && typeof(IVisualElementRenderer).IsAssignableFrom(type))
+                foreach (var element in new[] { laidOut[i].Element }.Concat(laidOut[i].Element.Descendants()).OfType<VisualElement>())
                 {
-                    var renderer = (IVisualElementRenderer)System.Activator.CreateInstance(type);
-                    Renderers.Add(element, renderer);
-                    renderer.SetElement(element);
+                    CreateRenderer(element);
+                    if (element is ListView list)
+                    {
+                        var views = new[] { list.Header as View }.Concat(Host.Rows(list).Select(row => (row.Cell as ViewCell)?.View)).Where(view => view != null);
+                        laidOut.AddRange(views.Select(view => ((VisualElement)view, new Rectangle(0, 0, width, view.Measure(width, double.PositiveInfinity).Request.Height))));
+                    }
                 }
+            }
+
+            foreach (var (element, bounds) in laidOut)
+            {
+                element.Layout(bounds);
+            }
+        }
+
+        /// <summary>The text the label's renderer shows; the label's own text while it has none.</summary>
+        internal static string Shown(Label label)
+        {
+            return Renderers.TryGetValue(label, out var renderer) && renderer is LabelRenderer labelRenderer ? labelRenderer.Control.Text : label.Text;
+        }
+
+        private static void CreateRenderer(VisualElement element)
+        {
+            if (!Renderers.TryGetValue(element, out _)
+                && Registrar.Registered.GetHandlerTypeForObject(element) is System.Type type
+                && typeof(IVisualElementRenderer).IsAssignableFrom(type))
+            {
+                var renderer = (IVisualElementRenderer)System.Activator.CreateInstance(type);
+                Renderers.Add(element, renderer);
+                renderer.SetElement(element);
             }
         }
     }

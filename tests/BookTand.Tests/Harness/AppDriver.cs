@@ -54,28 +54,7 @@ namespace BookTand.Tests.Harness
         }
 
         /// <summary>The page the user sees: the top modal page or the main page, inside navigation, tabbed and flyout pages.</summary>
-        public Page CurrentPage => OnMainThread(() =>
-        {
-            var application = Xamarin.Forms.Application.Current;
-            var page = application.NavigationProxy.ModalStack.LastOrDefault() ?? application.MainPage;
-            while (true)
-            {
-                switch (page)
-                {
-                    case NavigationPage navigationPage:
-                        page = navigationPage.CurrentPage;
-                        break;
-                    case TabbedPage tabbedPage:
-                        page = tabbedPage.CurrentPage;
-                        break;
-                    case FlyoutPage flyoutPage:
-                        page = flyoutPage.Detail;
-                        break;
-                    default:
-                        return page;
-                }
-            }
-        });
+        public Page CurrentPage => OnMainThread(() => Host.CurrentPage);
 
         public static AppDriver Start() => new AppDriver();
 
@@ -137,11 +116,7 @@ namespace BookTand.Tests.Harness
 
         public Button FindButton(string text) => Find<Button>(b => b.Text == text);
 
-        /// <summary>Touches the field and types the text into it.</summary>
-        public void Type(InputView field, string text)
-        {
-            Touch(() => ((IElementController)field).SetValueFromRenderer(InputView.TextProperty, text));
-        }
+        public void Type(InputView field, string text) => Touch(() => Host.Type(field, text));
 
         /// <summary>Opens the picker and picks the item shown with that text.</summary>
         public void Pick(Picker picker, string itemText)
@@ -152,69 +127,22 @@ namespace BookTand.Tests.Harness
                 throw new ArgumentException("The picker has no item " + itemText + ": " + string.Join(", ", OnMainThread(() => picker.Items.ToList())));
             }
 
-            Touch(() => ((IElementController)picker).SetValueFromRenderer(Picker.SelectedIndexProperty, index));
+            Touch(() => Host.Pick(picker, index));
         }
 
-        public void Pick(DatePicker picker, DateTime date)
-        {
-            Touch(() => ((IElementController)picker).SetValueFromRenderer(DatePicker.DateProperty, date));
-        }
+        public void Pick(DatePicker picker, DateTime date) => Touch(() => Host.Pick(picker, date));
 
-        public void Toggle(Switch toggle)
-        {
-            Touch(() => ((IElementController)toggle).SetValueFromRenderer(Switch.IsToggledProperty, !toggle.IsToggled));
-        }
+        public void Toggle(Switch toggle) => Touch(() => Host.Toggle(toggle));
 
-        /// <summary>A tap on an enabled button clicks it; a disabled one does nothing.</summary>
-        public void Tap(Button button)
-        {
-            Touch(() =>
-            {
-                if (button.IsEnabled)
-                {
-                    var controller = (IButtonController)button;
-                    controller.SendPressed();
-                    controller.SendReleased();
-                    controller.SendClicked();
-                }
-            });
-        }
+        public void Check(CheckBox box) => Touch(() => Host.Check(box));
 
-        public void Tap(ToolbarItem item)
-        {
-            Touch(() => ((IMenuItemController)item).Activate());
-        }
+        public void Tap(Button button) => Touch(() => Host.Tap(button));
 
-        /// <summary>A tap on a view with tap gestures, such as a label used as a link.</summary>
-        public void Tap(View view)
-        {
-            Touch(() =>
-            {
-                foreach (var gesture in view.GestureRecognizers.OfType<TapGestureRecognizer>())
-                {
-                    gesture.SendTapped(view);
-                }
-            });
-        }
+        public void Tap(ToolbarItem item) => Touch(() => Host.Tap(item));
 
-        /// <summary>Taps the row of the list that shows the item.</summary>
-        public void TapRow(ListView list, object item)
-        {
-            Touch(() =>
-            {
-                var rows = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
-                if (list.IsGroupingEnabled)
-                {
-                    var (group, index) = rows.GetGroupAndIndexOfItem(item);
-                    list.NotifyRowTapped(group, index, rows.GetGroup(group)[index]);
-                }
-                else
-                {
-                    var index = rows.GetGlobalIndexOfItem(item);
-                    list.NotifyRowTapped(index, rows[index]);
-                }
-            });
-        }
+        public void Tap(View view) => Touch(() => Host.Tap(view));
+
+        public void TapRow(ListView list, object item) => Touch(() => Host.TapRow(list, item));
 
         /// <summary>The items the list shows, groups flattened; none while it has no items source yet.</summary>
         public IReadOnlyList<object> Rows(ListView list)
@@ -237,10 +165,10 @@ namespace BookTand.Tests.Harness
             }
         }
 
-        /// <summary>A touch goes through the activity, as on the device, and then does what it does on the view.</summary>
-        private static void Touch(Action onView)
+        /// <summary>The user's touch, through the Android host; then the app settles.</summary>
+        private static void Touch(Action touch)
         {
-            Host.Touch(onView);
+            touch();
             Host.WaitIdle(Timeout);
         }
 
