@@ -309,8 +309,9 @@ namespace Xamarin.Forms.Platform.Android
 
         /// <summary>
         /// Draws the page as the device does with each frame: every view on it, list headers and rows
-        /// included, has its renderer, and then the page is laid out on the screen, and each list's header
-        /// and rows across its width, so that the renderers hear the views' bounds change.
+        /// included, has a native view (it is platform-enabled) and its renderer where one is registered, and
+        /// then the page is laid out on the screen, and each list's header and rows across its width, so that
+        /// the renderers hear the views' bounds change.
         /// </summary>
         internal static void Draw(Page page)
         {
@@ -320,6 +321,7 @@ namespace Xamarin.Forms.Platform.Android
             {
                 foreach (var element in new[] { laidOut[i].Element }.Concat(laidOut[i].Element.Descendants()).OfType<VisualElement>())
                 {
+                    element.IsPlatformEnabled = true;
                     CreateRenderer(element);
                     if (element is ListView list)
                     {

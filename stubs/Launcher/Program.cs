@@ -24,8 +24,8 @@ namespace Launcher
         private static readonly object Output = new object();
         private static string shown = string.Empty;
 
-        /// <summary>True while an action runs and the app settles after it; the screen is printed once it has.</summary>
-        private static volatile bool acting;
+        /// <summary>True while the app starts, or an action runs and the app settles after it; the screen is printed once it has.</summary>
+        private static volatile bool acting = true;
 
         public static void Main()
         {
@@ -67,9 +67,9 @@ namespace Launcher
         /// <summary>Does the actions of the input, each once the app has settled after the one before.</summary>
         private static void TakeActions()
         {
-            acting = true;
             Settle();
             ShowScreen();
+            acting = false;
             string line;
             while ((line = Console.ReadLine()) != null)
             {
