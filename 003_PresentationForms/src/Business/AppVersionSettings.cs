@@ -40,18 +40,15 @@ namespace Presentation.Forms.Business
         {
             IsMunicipalityCompatibleWith27AndAbove =
                 IsMunicipalityCompatibleWith27AndAboveCheck(loggedInMunicipalityVersion);
+            IsMunicipalityCompatibleWith28AndAbove =
+                IsMunicipalityCompatibleWith28AndAboveCheck(loggedInMunicipalityVersion);
 
-            // Below 2.7 the method returns before any setting is touched, so earlier values stay
-            // and a null DTO is accepted.
+            // Below 2.7 the method returns before the mobile settings are touched, so earlier
+            // values stay (only 2.7 and above reads them) and a null DTO is accepted.
             if (IsMunicipalityCompatibleWith27AndAbove == false)
             {
                 return;
             }
-
-            // The 2.8 flag is refreshed only on 2.7 and above; otherwise it keeps whatever it held
-            // before.
-            IsMunicipalityCompatibleWith28AndAbove =
-                IsMunicipalityCompatibleWith28AndAboveCheck(loggedInMunicipalityVersion);
 
             if (mobileAppSettingsDto == null)
             {

@@ -153,7 +153,7 @@ namespace Presentation.Forms.Business
                     appSettingsDto = await TK2Repository.GetMobileAppSettingsAsync();
                 }
 
-                // Filled on every login, so a backend below 2.7 clears the flag a previous login set.
+                // Filled on every login, so a backend below 2.7 clears the flags a previous login set.
                 AppVersionSettings.FillSettings(appSettingsDto, municipalityDto.Tk2BackendVersion);
             }
         }

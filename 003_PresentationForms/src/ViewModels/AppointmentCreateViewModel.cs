@@ -145,7 +145,7 @@ namespace Presentation.Forms.ViewModels
 
         private async Task<List<AppointmentViewModel>> LoadData()
         {
-
+            var date = SelectedDate;
             DatePickerMax = await Repository.GetAppointments_LimitTimeSlotDays();
             var bookingNeed = await Repository.GetAppointmentBookingNeedAsync(
                  AppointmentNeed.Id, AppointmentNeed.PatientId);
@@ -153,8 +153,8 @@ namespace Presentation.Forms.ViewModels
             var appointments = await Repository.GetAppointmentTimeSlotsAsync(
                 bookingNeed.PatientId,
                 bookingNeed.ClinicId,
-                SelectedDate,
-                SelectedDate,
+                date,
+                date,
                 bookingNeed.Id,
                 bookingNeed.LengthInMinutes);
             // Slot starts arrive in UTC and are shown in Danish time. PatientId and ConsentNeed
@@ -173,9 +173,13 @@ namespace Presentation.Forms.ViewModels
                                       })
                                       .ToList();
 
-            // Set from the same fetch as the returned list.
-            HasAppointmentsOnSelectedDate = appointments.Where(x => x.Start.Day == SelectedDate.Day)
-                                                        .Any();
+            // Set from the same fetch as the returned list, on the Danish day, unless a newer load
+            // for another date has started since.
+            if (date == SelectedDate)
+            {
+                HasAppointmentsOnSelectedDate = result.Where(x => x.Date.Day == date.Day)
+                                                      .Any();
+            }
             return result;
         }
 

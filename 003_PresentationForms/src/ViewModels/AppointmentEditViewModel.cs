@@ -168,9 +168,13 @@ namespace Presentation.Forms.ViewModels
                                              Comment = appointment.Comment
                                          })
                                      .ToList();
-            // Set from the same fetch as the returned list.
-            HasAppointmentsOnSelectedDate = appointments.Where(x => x.Start.Day == SelectedDate.Day)
-                                                        .Any();
+            // Set from the same fetch as the returned list, on the Danish day, unless a newer load
+            // for another date has started since.
+            if (date == SelectedDate)
+            {
+                HasAppointmentsOnSelectedDate = result.Where(x => x.Date.Day == date.Day)
+                                                      .Any();
+            }
             return result;
         }
 

@@ -102,9 +102,9 @@ namespace Presentation.Forms.ViewModels
 
         public async Task LoadAsync()
         {
-            ExceptionHandler.WrapWithExceptionHandlingAsync(async () =>
+            await ExceptionHandler.WrapWithExceptionHandlingAsync(async () =>
             {
-                IsCancelable = await repository.GetAppointments_DisableCancelAppointmentAsync();
+                IsCancelable = !await repository.GetAppointments_DisableCancelAppointmentAsync();
             });
         }
     }

@@ -82,8 +82,8 @@ namespace Presentation.Forms.ViewModels
                 if (Equals(selectedClinic, value)) { return; }
 
                 // Picking a clinic opens maps as a side effect, so choosing the same clinic twice
-                // opens nothing the second time.
-                if (Set(ref selectedClinic, value))
+                // opens nothing the second time, and clearing the selection opens nothing.
+                if (Set(ref selectedClinic, value) && value != null)
                 {
                     OpenMapsOnAddress(value);
                 }

@@ -65,8 +65,9 @@ namespace Presentation.Forms.ViewModels
 
         private async Task<List<AppointmentViewModel>> LoadData()
         {
+            var date = SelectedDate;
             DatePickerMax = await Repository.GetAppointments_LimitTimeSlotDays();
-            var appointments = await Repository.GetEmergencyAppointmentTimeSlotsAsync(EmergencyAppointmentPatientViewModel.Id, SelectedDate);
+            var appointments = await Repository.GetEmergencyAppointmentTimeSlotsAsync(EmergencyAppointmentPatientViewModel.Id, date);
             // Slot starts arrive in UTC and are shown in Danish time.
             var result = appointments.Select(appointment => new AppointmentViewModel
                                      {
@@ -81,7 +82,11 @@ namespace Presentation.Forms.ViewModels
                                      })
                                      .ToList();
 
-            HasAppointmentsOnSelectedDate = appointments.Any(appointment => appointment.Start.Day == SelectedDate.Day);
+            // On the Danish day, unless a newer load for another date has started since.
+            if (date == SelectedDate)
+            {
+                HasAppointmentsOnSelectedDate = result.Any(appointment => appointment.Date.Day == date.Day);
+            }
             return result;
         }
     }

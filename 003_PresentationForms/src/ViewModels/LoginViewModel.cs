@@ -297,7 +297,7 @@ namespace Presentation.Forms.ViewModels
             Microsoft.AppCenter.Analytics.Analytics.TrackEvent("MunicipalityAnalytics", new Dictionary<string, string>
             {
                 { "DeviceId", deviceId },
-                { "Municipality", "TESTKOMMUNE" },
+                { "Municipality", SelectedMunicipality.Name },
                 { "LoggedIn", System.DateTime.UtcNow.ToString() }
             });
         }

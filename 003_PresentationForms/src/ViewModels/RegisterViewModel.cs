@@ -94,10 +94,10 @@ namespace Presentation.Forms.ViewModels
                 }
 
                 // The returned task is not awaited, so the setter returns before the branding and
-                // logo lookup finish.
+                // logo lookup finish; a failure in them goes to the exception handler.
                 if (Set(ref selectedMunicipality, value))
                 {
-                    FillMunicipalitySettingsAsync(value);
+                    ExceptionHandler.WrapWithExceptionHandlingAsync(() => FillMunicipalitySettingsAsync(value));
                 }
 
                 RaisePropertyChanged();

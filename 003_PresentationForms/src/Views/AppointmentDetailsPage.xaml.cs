@@ -86,8 +86,8 @@ namespace Presentation.Forms.Views
                               AppResources.Common_IsCancelable_DialogTitle,
                               AppResources.DialogService_PromptDialog_DefaultPositiveText);
             else
-                await DisplayAlert(AppResources.Common_IsEditable_DialogTitle,
-                              AppResources.Common_IsEditable_DialogMessage,
+                await DisplayAlert(AppResources.Common_ErrorTitleMaxMoveExceeded_ErrorMessage,
+                              AppResources.Common_IsMaxMoveExceeded_DialogMessage,
                               AppResources.DialogService_PromptDialog_DefaultPositiveText);
         }
     }

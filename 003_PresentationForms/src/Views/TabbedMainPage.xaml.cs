@@ -33,6 +33,11 @@ namespace Presentation.Forms.Views
         {
             base.OnAppearing();
             BarTextColor = (Color)Application.Current.Resources["BackgroundColor"];
+            // The tabs are added once; a later appearance keeps them.
+            if (Children.Count > 0)
+            {
+                return;
+            }
 
             // Tabs appear in the order they are added: front page and appointments always lead.
             Children.Add(FillTabbedPage(new FrontPage(), AppResources.TabbedPage_FrontPage_PageTitle, "tooth.png"));

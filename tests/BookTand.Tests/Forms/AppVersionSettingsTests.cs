@@ -19,14 +19,14 @@ namespace BookTand.Tests
         }
 
         [Fact]
-        public void BelowTwoSevenTheMobileSettingsAreLeftAlone()
+        public void BelowTwoSevenTheFlagsAreClearedAndTheMobileSettingsLeftAlone()
         {
             var settings = new AppVersionSettings { HasConsentLicense = true, IsMunicipalityCompatibleWith28AndAbove = true };
 
             settings.FillSettings(null, "2.6");
 
-            Assert.False(settings.IsMunicipalityCompatibleWith27AndAbove);
-            Assert.True(settings.HasConsentLicense && settings.IsMunicipalityCompatibleWith28AndAbove);
+            Assert.False(settings.IsMunicipalityCompatibleWith27AndAbove || settings.IsMunicipalityCompatibleWith28AndAbove);
+            Assert.True(settings.HasConsentLicense);
         }
     }
 }

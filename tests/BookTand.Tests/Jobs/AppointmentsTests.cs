@@ -147,8 +147,65 @@ namespace BookTand.Tests.Jobs
                     app.Tap(app.FindButton(AppResources.AppointmentCancelSummaryPage_ConfirmCancel_ButtonText));
                 }
 
-                AssertDialog(app, AppResources.Common_IsEditable_DialogMessage);
+                AssertDialog(app, AppResources.ResourceManager.GetString(editMessage));
                 Assert.Equal(3, app.Server.State.Seed.Municipalities[1].Appointments.Count);
+            }
+        }
+
+        /// <summary>Oliver's appointment is not editable; once the backend disables cancelling, a reload tells so and cancel is refused.</summary>
+        [Fact]
+        public void WhenTheBackendDisablesCancellingAReloadSaysSoAndCancelIsRefused()
+        {
+            using (var app = AppDriver.Start())
+            {
+                LogInAndOpenAppointments(app);
+                var details = OpenDetails(app, "Oliver Hansen");
+                app.WaitUntil(() => details.ViewModel.IsCancelable, "the backend's cancel setting");
+
+                app.Server.State.Seed.Municipalities[1].DisableCancelAppointment = true;
+                Assert.True(app.OnMainThread(() => details.ViewModel.LoadAsync()).Wait(TimeSpan.FromSeconds(30)));
+                Assert.False(app.OnMainThread(() => details.ViewModel.IsCancelable));
+
+                app.Tap(app.FindButton(AppResources.AppointmentDetailsPage_Cancel_ButtonText));
+                AssertDialog(app, AppResources.Common_IsCancelable_DialogTitle);
+                Assert.Same(details, app.CurrentPage);
+            }
+        }
+
+        /// <summary>Clinics open from midnight: the first slots of the chosen Danish day start on the day before in UTC.</summary>
+        [Theory]
+        [InlineData("book")]
+        [InlineData("extra")]
+        [InlineData("move")]
+        public void SlotsJustAfterMidnightCountAsTheChosenDays(string job)
+        {
+            using (var app = AppDriver.Start())
+            {
+                var date = AWeekdayAhead();
+                app.Server.State.Seed.Municipalities[1].Clinics.ForEach(c => c.OpeningHours[date.DayOfWeek.ToString()] = "00:00-01:00");
+                var appointmentsPage = LogInAndOpenAppointments(app);
+                if (job == "book")
+                {
+                    OpenCreate(app, OpenNeeds(app, appointmentsPage), "Undersøgelse");
+                }
+                else if (job == "extra")
+                {
+                    var patients = OpenExtraPatients(app, appointmentsPage);
+                    app.TapRow(patients, app.Rows(patients).Cast<EmergencyAppointmentPatientViewModel>().Single(p => p.Name == "Emma Hansen"));
+                    app.WaitForPage<EmergencyAppointmentCreatePage>();
+                }
+                else
+                {
+                    OpenDetails(app, "Emma Hansen");
+                    app.Tap(app.FindButton(AppResources.AppointmentDetailsPage_Edit_ButtonText));
+                    app.WaitForPage<AppointmentEditPage>();
+                }
+
+                dynamic slots = app.OnMainThread(() => app.CurrentPage.BindingContext);
+                app.Pick(app.Find<DatePicker>("datePicker"), date);
+                app.WaitUntil(() => (bool)slots.AvailableAppointments.IsSuccessfullyCompleted, "the slots");
+                Assert.Equal(date, ((AppointmentViewModel)app.Rows(app.Find<ListView>("appointmentListView")).First()).Date);
+                Assert.True(app.OnMainThread(() => (bool)slots.HasAppointmentsOnSelectedDate));
             }
         }
 
@@ -301,18 +358,25 @@ namespace BookTand.Tests.Jobs
             app.WaitUntil(() => slots().IsSuccessfullyCompleted, "the slots");
             Assert.Equal(DateTime.Today.AddDays(90), app.OnMainThread(() => datePicker.MaximumDate));
 
-            var date = DateTime.Today.AddDays(3);
-            while (date.DayOfWeek == DayOfWeek.Saturday || date.DayOfWeek == DayOfWeek.Sunday)
-            {
-                date = date.AddDays(1);
-            }
-
+            var date = AWeekdayAhead();
             app.Pick(datePicker, date);
             app.WaitUntil(() => slots().IsSuccessfullyCompleted, "the slots");
             var slot = (AppointmentViewModel)app.Rows(app.Find<ListView>("appointmentListView")).First();
             Assert.Equal(date.AddHours(8), slot.Date);
             app.TapRow(app.Find<ListView>("appointmentListView"), slot);
             return slot;
+        }
+
+        /// <summary>A weekday a few days ahead.</summary>
+        private static DateTime AWeekdayAhead()
+        {
+            var date = DateTime.Today.AddDays(3);
+            while (date.DayOfWeek == DayOfWeek.Saturday || date.DayOfWeek == DayOfWeek.Sunday)
+            {
+                date = date.AddDays(1);
+            }
+
+            return date;
         }
     }
 }

@@ -61,6 +61,7 @@ namespace BookTand.Tests.Jobs
                 var settings = Resolver.Resolve<IAppVersionSettings>();
                 Assert.True(settings.IsMunicipalityCompatibleWith28AndAbove && settings.HasConsentLicense);
                 Assert.Equal(8, settings.MobileNumberMinLength);
+                Assert.Equal(Sydby, Microsoft.AppCenter.Analytics.Analytics.TrackedEvents.Last().Properties["Municipality"]);
                 Assert.Empty(Host.Dialogs);
             }
         }
@@ -188,6 +189,7 @@ namespace BookTand.Tests.Jobs
                 app.LogInAsNewUser("Nordby Kommune", "1203901234", "Nordby2024", "NB4821");
 
                 Assert.False(Resolver.Resolve<IAppVersionSettings>().IsMunicipalityCompatibleWith27AndAbove);
+                Assert.False(Resolver.Resolve<IAppVersionSettings>().IsMunicipalityCompatibleWith28AndAbove);
                 Assert.DoesNotContain("Helbredsskema", MenuTitles(app));
                 Assert.DoesNotContain("Profil", MenuTitles(app));
             }

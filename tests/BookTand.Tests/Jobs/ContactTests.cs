@@ -30,6 +30,11 @@ namespace BookTand.Tests.Jobs
                 Assert.Equal("https://sydby.example/tandpleje", Host.OpenedUris.Last().AbsoluteUri);
                 app.TapRow(clinics, app.Rows(clinics)[1]);
                 Assert.Equal("geo:0,0?q=Parkall%C3%A9+3%2C+6000+Sydby", Host.OpenedUris.Last().AbsoluteUri);
+
+                // The list clearing its selection opens nothing.
+                var opened = Host.OpenedUris.Count;
+                app.OnMainThread(() => clinics.SelectedItem = null);
+                Assert.Equal(opened, Host.OpenedUris.Count);
             }
         }
 

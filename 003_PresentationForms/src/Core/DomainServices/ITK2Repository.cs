@@ -53,8 +53,8 @@ namespace Core.DomainServices
 		/// </summary>
 		Task<DateTime> GetAppointments_LimitTimeSlotDays();
 		/// <summary>
-		/// Whether citizens may cancel, so the inverse of the backend's DisableCancelAppointment
-		/// setting (the caller stores it as IsCancelable).
+		/// The backend's DisableCancelAppointment setting (the caller stores its inverse as
+		/// IsCancelable).
 		/// </summary>
 		Task<bool> GetAppointments_DisableCancelAppointmentAsync();
 		Task<bool> GetAppointments_ShowEmergencyAppointments();

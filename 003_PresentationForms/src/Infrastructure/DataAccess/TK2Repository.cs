@@ -95,7 +95,7 @@ namespace Infrastructure.DataAccess
 
         public async Task<bool> GetAppointments_DisableCancelAppointmentAsync()
         {
-            return !await ApiClient.GetAsync<bool>("Appointments_DisableCancelAppointment");
+            return await ApiClient.GetAsync<bool>("Appointments_DisableCancelAppointment");
         }
 
         public Task<bool> GetAppointments_ShowEmergencyAppointments() => ApiClient.GetAsync<bool>("Appointments_ShowEmergencyAppointments");
