@@ -16,9 +16,7 @@ namespace Shared.Configuration
         public static string ConfigurationNameBasedOnConditionalCompiling()
         {
             // The suffix is always empty here, so the result is "Production".
-            string debugText = DebugTextIfDebugBuild();
-
-            return "Production" + debugText;
+            return "Production" + DebugTextIfDebugBuild();
         }
 
         /// <summary>
