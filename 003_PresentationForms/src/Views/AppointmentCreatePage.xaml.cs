@@ -39,11 +39,10 @@ namespace Presentation.Forms.Views
 
         private void OnItemTapped(object sender, ItemTappedEventArgs e)
         {
-            var viewModel = (e.Item as AppointmentViewModel);
-            if (viewModel != null)
+            var appointment = e.Item as AppointmentViewModel;
+            if (appointment != null)
             {
-                // this.viewModel is the page's view model; the local viewModel is the tapped slot.
-                Navigation.PushAsync(new AppointmentCreateSummaryPage(new AppointmentCreateSummaryViewModel(this.viewModel.AppointmentNeed, viewModel)));
+                Navigation.PushAsync(new AppointmentCreateSummaryPage(new AppointmentCreateSummaryViewModel(viewModel.AppointmentNeed, appointment)));
             }
         }
     }

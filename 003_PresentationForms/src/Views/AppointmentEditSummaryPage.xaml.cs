@@ -15,7 +15,7 @@ namespace Presentation.Forms.Views
 	{
         private readonly AppointmentEditSummaryViewModel viewModel;
         private readonly ITK2Repository repository;
-        private static readonly int MaxDefaultCommentLegth = 230;
+        private static readonly int MaxDefaultCommentLength = 230;
 
         public AppointmentEditSummaryPage(AppointmentEditSummaryViewModel viewModel)
         {
@@ -47,11 +47,11 @@ namespace Presentation.Forms.Views
             {
                 // The existing comment counts against the shared limit, e.g. a 50-character
                 // comment leaves 180 of the 230 characters for the new text.
-                ViewModel.MaxRemainingCommentLength = MaxDefaultCommentLegth - ViewModel.AppointmentEdit.Comment.Length;
+                ViewModel.MaxRemainingCommentLength = MaxDefaultCommentLength - ViewModel.AppointmentEdit.Comment.Length;
             }
             else
             {
-                ViewModel.MaxRemainingCommentLength = MaxDefaultCommentLegth;
+                ViewModel.MaxRemainingCommentLength = MaxDefaultCommentLength;
             }
         }
 

@@ -44,7 +44,7 @@ namespace Presentation.Forms.Views
                 {
                     // If the editor was never edited, commentEntry.Text may be null. That value is
                     // passed through to the repository as it is.
-                    var sync_errors = await repository.AppointmentEmergencyCreateSubmitAsync(
+                    var result = await repository.AppointmentEmergencyCreateSubmitAsync(
                         ViewModel.Appointment.PatientId,
                         ViewModel.Appointment.PersonelId,
                         ViewModel.Appointment.PersonelName,
@@ -54,7 +54,7 @@ namespace Presentation.Forms.Views
                     // Submission counts as done only when the repository returns exactly
                     // "success". Any other string, including null or an empty string, takes the
                     // error branch.
-                    if (sync_errors == "success")
+                    if (result == "success")
                     {
                         await DisplayAlert(AppResources.Common_Success_DialogMessage,
                             AppResources.AppointmentCreateSummaryPage_AppointmentCreated_DialogMessage + ViewModel.Appointment.DateString,

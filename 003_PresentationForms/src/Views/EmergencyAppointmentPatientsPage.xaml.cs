@@ -52,7 +52,7 @@ namespace Presentation.Forms.Views
             await ReloadViewOnReappear();
 
             // The ListView doesn't clear it's SelectedItem, so I have to do it manually.
-            needsListView.SelectedItem = null;
+            patientsListView.SelectedItem = null;
         }
         
         async void OnItemTapped(object sender, ItemTappedEventArgs e)

@@ -102,7 +102,7 @@ namespace Presentation.Forms.Views
                                 // The "as" cast yields null if the main page is not a TabbedPage,
                                 // and the first confirmed navigation would then throw. That
                                 // exception is caught by the wrapper.
-                                var masterPageiOS = Application.Current.MainPage as TabbedPage;
+                                var tabbedPage = Application.Current.MainPage as TabbedPage;
                                 switch (item.ReminderType)
                                 {
                                     case ReminderType.Message:
@@ -114,26 +114,26 @@ namespace Presentation.Forms.Views
                                             // order of the tabs in the TabbedPage. If the tabs are
                                             // reordered or removed, the wrong page opens or an
                                             // out-of-range exception is thrown.
-                                            masterPageiOS.CurrentPage = masterPageiOS.Children[4]; //MoreTabsPage
+                                            tabbedPage.CurrentPage = tabbedPage.Children[4]; //MoreTabsPage
                                             // Popping to the root first keeps each tap from
                                             // stacking another page on top of pages pushed
                                             // earlier.
-                                            await masterPageiOS.CurrentPage.Navigation.PopToRootAsync();
-                                            await masterPageiOS.CurrentPage.Navigation.PushAsync(new MoreTabsPage());
+                                            await tabbedPage.CurrentPage.Navigation.PopToRootAsync();
+                                            await tabbedPage.CurrentPage.Navigation.PushAsync(new MoreTabsPage());
                                         }
                                         break;
                                     case ReminderType.Appointment:
                                         if (await DisplayAlert(AppResources.Common_Reminder_DialogTitle, item.Message,  AppResources.Common_ReminderBookAppointment_DialogMessage, AppResources.DialogService_PromptDialog_DefaultPositiveText))
                                         {
-                                            masterPageiOS.CurrentPage = masterPageiOS.Children[1]; //CitizenTabsPage
+                                            tabbedPage.CurrentPage = tabbedPage.Children[1]; //CitizenTabsPage
                                             // A stack of exactly two pages is taken to mean the
                                             // appointment page is already open on this tab, so
                                             // nothing is pushed. With any other depth, the stack
                                             // is reset and the page is pushed fresh.
-                                            if (masterPageiOS.CurrentPage.Navigation.NavigationStack.Count() != 2)
+                                            if (tabbedPage.CurrentPage.Navigation.NavigationStack.Count() != 2)
                                             {
-                                                await masterPageiOS.CurrentPage.Navigation.PopToRootAsync();
-                                                await masterPageiOS.CurrentPage.Navigation.PushAsync(
+                                                await tabbedPage.CurrentPage.Navigation.PopToRootAsync();
+                                                await tabbedPage.CurrentPage.Navigation.PushAsync(
                                                     new AppointmentNeedsPage(
                                                         new AppointmentNeedsListViewModel()));
                                             }
@@ -142,36 +142,36 @@ namespace Presentation.Forms.Views
                                     case ReminderType.Journal:
                                         if (await DisplayAlert(AppResources.Common_Reminder_DialogTitle, item.Message,  AppResources.Common_ReminderSeeJournal_DialogMessage, AppResources.DialogService_PromptDialog_DefaultPositiveText))
                                         {
-                                            masterPageiOS.CurrentPage = masterPageiOS.Children[4]; //MoreTabsPage
-                                            await masterPageiOS.CurrentPage.Navigation.PopToRootAsync();
-                                            await masterPageiOS.CurrentPage.Navigation.PushAsync(new MoreTabsPage());
+                                            tabbedPage.CurrentPage = tabbedPage.Children[4]; //MoreTabsPage
+                                            await tabbedPage.CurrentPage.Navigation.PopToRootAsync();
+                                            await tabbedPage.CurrentPage.Navigation.PushAsync(new MoreTabsPage());
                                         }
                                         break;
                                     case ReminderType.HealthScheme:
                                         if (await DisplayAlert(AppResources.Common_Reminder_DialogTitle, item.Message + ". Vil du rette dit helbredsskema?", "Se Helbredsskema", AppResources.DialogService_PromptDialog_DefaultPositiveText))
                                         {
-                                            masterPageiOS.CurrentPage = masterPageiOS.Children[3]; //HealthPage
-                                            await masterPageiOS.CurrentPage.Navigation.PopToRootAsync();
+                                            tabbedPage.CurrentPage = tabbedPage.Children[3]; //HealthPage
+                                            await tabbedPage.CurrentPage.Navigation.PopToRootAsync();
                                             var healthViewModel = new HealthViewModel(ExceptionHandler);
-                                            await masterPageiOS.CurrentPage.Navigation.PushAsync(new HealthPage(healthViewModel, ExceptionHandler));
+                                            await tabbedPage.CurrentPage.Navigation.PushAsync(new HealthPage(healthViewModel, ExceptionHandler));
                                         }
                                         break;
                                     case ReminderType.Profile:
                                         if (await DisplayAlert(AppResources.Common_Reminder_DialogTitle, item.Message + AppResources.Common_UpdateProfile_DialogMessage, "Se Profil", AppResources.DialogService_PromptDialog_DefaultPositiveText))
                                         {
-                                            masterPageiOS.CurrentPage = masterPageiOS.Children[2]; //ProfileTabs
-                                            await masterPageiOS.CurrentPage.Navigation.PopToRootAsync();
+                                            tabbedPage.CurrentPage = tabbedPage.Children[2]; //ProfileTabs
+                                            await tabbedPage.CurrentPage.Navigation.PopToRootAsync();
                                             var profileViewModel = new ProfileViewModel(ExceptionHandler);
-                                            await masterPageiOS.CurrentPage.Navigation.PushAsync(new ProfilePage(profileViewModel, ExceptionHandler));
+                                            await tabbedPage.CurrentPage.Navigation.PushAsync(new ProfilePage(profileViewModel, ExceptionHandler));
                                         }
                                         break;
                                     case ReminderType.ProfileConsent:
                                         if (await DisplayAlert(AppResources.Common_Reminder_DialogTitle, item.Message + ". Vil du rette samtykke på din profil?", "Se Profil", AppResources.DialogService_PromptDialog_DefaultPositiveText))
                                         {
-                                            masterPageiOS.CurrentPage = masterPageiOS.Children[2]; //ProfileTabs
-                                            await masterPageiOS.CurrentPage.Navigation.PopToRootAsync();
+                                            tabbedPage.CurrentPage = tabbedPage.Children[2]; //ProfileTabs
+                                            await tabbedPage.CurrentPage.Navigation.PopToRootAsync();
                                             var profileViewModel = new ProfileViewModel(ExceptionHandler);
-                                            await masterPageiOS.CurrentPage.Navigation.PushAsync(new ProfilePage(profileViewModel, ExceptionHandler));
+                                            await tabbedPage.CurrentPage.Navigation.PushAsync(new ProfilePage(profileViewModel, ExceptionHandler));
                                         }
                                         break;
                                     case ReminderType.Default:
@@ -197,7 +197,7 @@ namespace Presentation.Forms.Views
                                             // The patient is looked up only after the user
                                             // confirms, so cancelling the dialog never triggers a
                                             // repository call.
-                                            var patient = await FillDetailsPageByPatient(item);
+                                            var patient = await GetPatientAsync(item);
                                             await Navigation.PushAsync(new MessagesListPage(new MessagesViewModel(patient)));
                                         }
                                         break;
@@ -211,7 +211,7 @@ namespace Presentation.Forms.Views
                                     case ReminderType.Journal:
                                         if (await DisplayAlert(AppResources.Common_Reminder_DialogTitle, item.Message,  AppResources.Common_ReminderSeeJournal_DialogMessage, AppResources.DialogService_PromptDialog_DefaultPositiveText))
                                         {
-                                            var patientJournalViewModel = new PatientJournalViewModel(await FillDetailsPageByPatient(item));
+                                            var patientJournalViewModel = new PatientJournalViewModel(await GetPatientAsync(item));
                                             await Navigation.PushAsync(new JournalListPage(patientJournalViewModel));
                                         }
                                         break;
@@ -336,18 +336,17 @@ namespace Presentation.Forms.Views
                 return  AppResources.Common_MessagesAndJounalDisabled27_LabelText;
         }
 
-        private async System.Threading.Tasks.Task<PersonViewModel> FillDetailsPageByPatient(ReminderViewModel item)
+        private async System.Threading.Tasks.Task<PersonViewModel> GetPatientAsync(ReminderViewModel item)
         {
             // The reminder Id is passed as the patient query key. If no patient comes back,
             // FirstOrDefault yields null and reading Id below throws inside the exception wrapper.
             var patientNotified = (await Repository.GetPatientsAsync(item.Id.ToString(), false)).FirstOrDefault();
 
-            var patient = new PersonViewModel
+            return new PersonViewModel
             {
                 Id = patientNotified.Id.ToString(),
                 Name = patientNotified.FullName,
             };
-            return patient;
         }
 
         private void FillDetailsPage(MasterDetailMainPage masterPage, Page page)

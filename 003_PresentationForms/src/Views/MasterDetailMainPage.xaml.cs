@@ -48,12 +48,12 @@ namespace Presentation.Forms.Views
                 else if (selectedPageItem.TargetType == typeof(ProfilePage))
                 {
                     IExceptionHandler exceptionHandler = Resolver.Resolve<IExceptionHandler>();
-                    navigationPage = new NavigationPage(new ProfilePage(new ProfileViewModel(exceptionHandler), (ExceptionHandler)exceptionHandler));
+                    navigationPage = new NavigationPage(new ProfilePage(new ProfileViewModel(exceptionHandler), exceptionHandler));
                 }
                 else if (selectedPageItem.TargetType == typeof(HealthPage))
                 {
                     IExceptionHandler exceptionHandler = Resolver.Resolve<IExceptionHandler>();
-                    navigationPage = new NavigationPage(new HealthPage(new HealthViewModel(exceptionHandler), (ExceptionHandler)exceptionHandler));
+                    navigationPage = new NavigationPage(new HealthPage(new HealthViewModel(exceptionHandler), exceptionHandler));
                 }
                 else
                 {

@@ -11,7 +11,7 @@ namespace Presentation.Forms.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MoreTabsPage : ContentPage
     {
-        private List<Tab> qr;
+        private List<Tab> items;
 		public MoreTabsPage ()
 		{
 			InitializeComponent ();
@@ -25,12 +25,12 @@ namespace Presentation.Forms.Views
 
         public List<Tab> Items
         {
-            get { return qr; }
+            get { return items; }
             set
             {
                 // Skips the change notification when the same list instance is assigned again.
                 if (Equals(Items, value)) return;
-                qr = value;
+                items = value;
                 OnPropertyChanged();
             }
         }

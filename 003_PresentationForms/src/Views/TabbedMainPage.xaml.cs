@@ -40,8 +40,8 @@ namespace Presentation.Forms.Views
             }
 
             // Tabs appear in the order they are added: front page and appointments always lead.
-            Children.Add(FillTabbedPage(new FrontPage(), AppResources.TabbedPage_FrontPage_PageTitle, "tooth.png"));
-            Children.Add(FillTabbedPage(new AppointmentsPage(), AppResources.TabbedPage_Appointments_PageTitle, "appointments.png"));
+            Children.Add(CreateTabPage(new FrontPage(), AppResources.TabbedPage_FrontPage_PageTitle, "tooth.png"));
+            Children.Add(CreateTabPage(new AppointmentsPage(), AppResources.TabbedPage_Appointments_PageTitle, "appointments.png"));
 
             AddMunicipalityCompatiblePages();
         }
@@ -54,10 +54,10 @@ namespace Presentation.Forms.Views
             {
                 if (TK2UserSession.ShowJournalAndMessagesOnlyIOS)
                 {
-                    Children.Add(FillTabbedPage(new ProfilePage(new ProfileViewModel(ExceptionHandler), ExceptionHandler), "Profil", "profiletab.png"));
-                    Children.Add(FillTabbedPage(new HealthPage(new HealthViewModel(ExceptionHandler), ExceptionHandler), "Heldbredsskema", "heart.png"));
+                    Children.Add(CreateTabPage(new ProfilePage(new ProfileViewModel(ExceptionHandler), ExceptionHandler), "Profil", "profiletab.png"));
+                    Children.Add(CreateTabPage(new HealthPage(new HealthViewModel(ExceptionHandler), ExceptionHandler), "Heldbredsskema", "heart.png"));
                 }
-                Children.Add(FillTabbedPage(new MoreTabsPage(), "More", "more.png"));
+                Children.Add(CreateTabPage(new MoreTabsPage(), "More", "more.png"));
                 return;
             }
 
@@ -70,8 +70,8 @@ namespace Presentation.Forms.Views
             // On older versions the same session flag gates messages and journal instead.
             if (TK2UserSession.ShowJournalAndMessagesOnlyIOS)
             {
-                Children.Add(FillTabbedPage(new MessagesPage(), AppResources.TabbedPage_Messages_PageTitle, "messages.png"));
-                Children.Add(FillTabbedPage(new JournalPage(), AppResources.TabbedPage_Journal_PageTitle, "journal.png"));
+                Children.Add(CreateTabPage(new MessagesPage(), AppResources.TabbedPage_Messages_PageTitle, "messages.png"));
+                Children.Add(CreateTabPage(new JournalPage(), AppResources.TabbedPage_Journal_PageTitle, "journal.png"));
             }
         }
 
@@ -80,25 +80,22 @@ namespace Presentation.Forms.Views
             // The cast throws InvalidCastException if the resolved handler is another
             // IExceptionHandler implementation.
             var contactPage = new ContactPage(new ContactViewModel(ExceptionHandler), (DependencyServices.ExceptionHandler)ExceptionHandler);
-            NavigationPage tabbedContactPage = FillTabbedPage(contactPage, AppResources.TabbedPage_Contact_PageTitle, "contact.png");
-            Children.Add(tabbedContactPage);
+            Children.Add(CreateTabPage(contactPage, AppResources.TabbedPage_Contact_PageTitle, "contact.png"));
         }
 
         /// <summary>
         /// Wrapping each tab in its own NavigationPage keeps pushed pages inside that tab; both
         /// colour keys must exist in application resources.
         /// </summary>
-        private NavigationPage FillTabbedPage(Page page, string title, string icon)
+        private NavigationPage CreateTabPage(Page page, string title, string icon)
         {
-            var tabPage = new NavigationPage(page)
+            return new NavigationPage(page)
             {
                 Title = title,
                 BarTextColor = (Color)Application.Current.Resources["NavigationBarTextColor"],
                 BarBackgroundColor = (Color)Application.Current.Resources["BackgroundColor"],
-                IconImageSource = (ImageSource)icon
+                IconImageSource = icon
             };
-
-            return tabPage;
         }
     }
 }

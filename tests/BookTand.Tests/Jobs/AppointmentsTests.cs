@@ -345,7 +345,7 @@ namespace BookTand.Tests.Jobs
             app.Answer(AppResources.AppointmentsPage_ExtraAppointment_DialogButton);
             var patients = app.WaitForPage<EmergencyAppointmentPatientsPage>();
             app.WaitUntil(() => ((EmergencyAppointmentPatientsViewModel)patients.BindingContext).Patients.IsSuccessfullyCompleted, "the patients");
-            return app.Find<ListView>("needsListView");
+            return app.Find<ListView>("patientsListView");
         }
 
         /// <summary>
