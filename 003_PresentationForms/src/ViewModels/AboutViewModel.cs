@@ -109,13 +109,11 @@ namespace Presentation.Forms.ViewModels
         {
             // Leading and trailing slashes and double quotes are stripped from the reported
             // settings API version; a null result would throw here before either version is set.
-            var settingsApiVersion = (await SettingsRepository.SettingsApiVersionAsync().ConfigureAwait(true)).Trim('/', '\"');
-            SettingsApiVersion = settingsApiVersion;
+            SettingsApiVersion = (await SettingsRepository.SettingsApiVersionAsync().ConfigureAwait(true)).Trim('/', '\"');
 
             // The web API version is requested only after the settings API call completes, so a
             // failure there leaves WebApiVersion unset.
-            var apiVersion = await Repository.GetApiVersionAsync().ConfigureAwait(true);
-            WebApiVersion = apiVersion;
+            WebApiVersion = await Repository.GetApiVersionAsync().ConfigureAwait(true);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace Presentation.Forms.ViewModels
         /// <summary>
         /// Declared but never read in this class.
         /// </summary>
-        private static readonly int MaxDefaultCommentLegth = 230;
+        private static readonly int MaxDefaultCommentLength = 230;
         private AppointmentViewModel appointmentEdit;
         private AppointmentViewModel appointmentNew;
 

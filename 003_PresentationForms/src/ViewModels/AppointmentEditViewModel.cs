@@ -153,19 +153,19 @@ namespace Presentation.Forms.ViewModels
                 date);
             // Slot starts arrive in UTC and are shown in Danish time. MeetingDescription is kept
             // from the appointment being moved; every other field comes from the slot.
-            var result = appointments.Select(appointment =>
+            var result = appointments.Select(slot =>
                                          new AppointmentViewModel
                                          {
-                                             PersonelName = appointment.PersonelName,
-                                             PersonelId = appointment.PersonelId,
-                                             PatientId = appointment.PersonId,
-                                             PatientName = appointment.PatientName,
-                                             Date = DateTimeFormatter.ConvertUtcToDanishTimeZone(appointment.Start),
-                                             Clinic = appointment.Clinic,
+                                             PersonelName = slot.PersonelName,
+                                             PersonelId = slot.PersonelId,
+                                             PatientId = slot.PersonId,
+                                             PatientName = slot.PatientName,
+                                             Date = DateTimeFormatter.ConvertUtcToDanishTimeZone(slot.Start),
+                                             Clinic = slot.Clinic,
                                              MeetingDescription = Appointment.MeetingDescription,
-                                             MeetingCode = appointment.MeetingCode,
-                                             MaxMoveExceeded = appointment.MaxMoveExceeded,
-                                             Comment = appointment.Comment
+                                             MeetingCode = slot.MeetingCode,
+                                             MaxMoveExceeded = slot.MaxMoveExceeded,
+                                             Comment = slot.Comment
                                          })
                                      .ToList();
             // Set from the same fetch as the returned list, on the Danish day, unless a newer load

@@ -169,21 +169,21 @@ namespace Presentation.Forms.ViewModels
             {
                 // The character list contains "&amp;" literally, which suits a message held as
                 // HTML-encoded text.
-                Regex regex = new Regex(@"http://([\w+?\.\w+])+([a-zA-Z0-9\~\!\@\#\$\%\^\&amp;\*\(\)_\-\=\+\\\/\?\.\:\;\'\,]*)?", RegexOptions.IgnoreCase);
+                Regex httpRegex = new Regex(@"http://([\w+?\.\w+])+([a-zA-Z0-9\~\!\@\#\$\%\^\&amp;\*\(\)_\-\=\+\\\/\?\.\:\;\'\,]*)?", RegexOptions.IgnoreCase);
 
-                MatchCollection matches = regex.Matches(html);
+                MatchCollection matches = httpRegex.Matches(html);
 
                 if(matches.Count == 0)
                 {
-                    Regex regexs = new Regex(@"https://([\w+?\.\w+])+([a-zA-Z0-9\~\!\@\#\$\%\^\&amp;\*\(\)_\-\=\+\\\/\?\.\:\;\'\,]*)?", RegexOptions.IgnoreCase);
+                    Regex httpsRegex = new Regex(@"https://([\w+?\.\w+])+([a-zA-Z0-9\~\!\@\#\$\%\^\&amp;\*\(\)_\-\=\+\\\/\?\.\:\;\'\,]*)?", RegexOptions.IgnoreCase);
 
-                    matches = regexs.Matches(html);
+                    matches = httpsRegex.Matches(html);
 
-                    Launcher.OpenAsync(new Uri(matches[0].Value.ToString()));
+                    Launcher.OpenAsync(new Uri(matches[0].Value));
                 }
                 else
                 {
-                    Launcher.OpenAsync(new Uri(matches[0].Value.ToString()));
+                    Launcher.OpenAsync(new Uri(matches[0].Value));
                 }
             }
             catch(Exception)

@@ -144,7 +144,7 @@ namespace Presentation.Forms.ViewModels
         {
             // PersonViewModels is assigned before SelectedPerson so the first entry is taken from
             // the freshly loaded list; an empty list leaves SelectedPerson null.
-            this.PersonViewModels = await FillHealthSchemeQuestionsAsync();
+            this.PersonViewModels = await LoadPersonViewModelsAsync();
             this.SelectedPerson = this.PersonViewModels.FirstOrDefault();
         }
 
@@ -152,14 +152,14 @@ namespace Presentation.Forms.ViewModels
         {
              // Reloads on every reappearance so that access changes or answers saved elsewhere are
              // shown; the selection resets to the first person.
-             this.PersonViewModels = await FillHealthSchemeQuestionsAsync();
+             this.PersonViewModels = await LoadPersonViewModelsAsync();
              this.SelectedPerson = this.PersonViewModels.FirstOrDefault();
          }
           
         /// <summary>
         /// henter data fra repository
         /// </summary>
-        private async Task<List<PersonViewModel>> FillHealthSchemeQuestionsAsync()
+        private async Task<List<PersonViewModel>> LoadPersonViewModelsAsync()
         {
             var persons = await TK2Repository.HelbredsSkemaAndSpoergsmaalAsync(UserSession.UserId);
 
@@ -301,7 +301,7 @@ namespace Presentation.Forms.ViewModels
                {
                    if (await IsPersonValidAsync())
                    {
-                       var healthScheme = new Person
+                       var person = new Person
                        {
                            Id = int.Parse(SelectedPerson.Id),
 
@@ -330,7 +330,7 @@ namespace Presentation.Forms.ViewModels
 
                        };
 
-                       await this.TK2Repository.HealthScheme_SubmitAsync(healthScheme, CancellationToken.None);
+                       await this.TK2Repository.HealthScheme_SubmitAsync(person, CancellationToken.None);
                        showSuccessMessage = true;
                    }
 

@@ -243,9 +243,9 @@ namespace Presentation.Forms.ViewModels
             {
                 using (LoadingManager.CreateLoadingScope())
                 {
-                    var loginPage = new RegisterPage(new RegisterViewModel(ExceptionHandler), ExceptionHandler);
+                    var registerPage = new RegisterPage(new RegisterViewModel(ExceptionHandler), ExceptionHandler);
 
-                    await Application.Current.MainPage.Navigation.PushAsync(loginPage, false);
+                    await Application.Current.MainPage.Navigation.PushAsync(registerPage, false);
                 }
             });
         }

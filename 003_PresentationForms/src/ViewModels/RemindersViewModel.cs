@@ -71,10 +71,10 @@ namespace Presentation.Forms.ViewModels
 
         private void FillLogo()
         {
-            var municipalityCodeRaw = userSettingsStorage.GetLoggedInMunicipalityCode();
-            var settingsDto = userSettingsStorage.GetUserSettings(municipalityCodeRaw);
-            var logoPath = settingsDto.Municipality.Logo;
-            this.LogoImageSource = fileStorageService.GetTempFilePath(logoPath);
+            var municipalityCode = userSettingsStorage.GetLoggedInMunicipalityCode();
+            var settingsDto = userSettingsStorage.GetUserSettings(municipalityCode);
+            var logoFileName = settingsDto.Municipality.Logo;
+            this.LogoImageSource = fileStorageService.GetTempFilePath(logoFileName);
             Application.Current.Resources["LogoBackgroundColor"] = Color.FromHex(settingsDto.Municipality.LogoBackgroundColor);
         }
 
@@ -89,8 +89,7 @@ namespace Presentation.Forms.ViewModels
                 remindersFromRepo = await repository.GetRemindersOverviewAsync();
             }
 
-            var reminders = remindersFromRepo.Select(reminder => new ReminderViewModel { Id = reminder.Id, Message = reminder.Subject, ReminderType = reminder.ReminderType }).ToList();
-            return reminders;
+            return remindersFromRepo.Select(reminder => new ReminderViewModel { Id = reminder.Id, Message = reminder.Subject, ReminderType = reminder.ReminderType }).ToList();
         }
     }
 }

@@ -31,44 +31,44 @@ namespace Presentation.Forms.ViewModels.DataTemplateSelectors
 
         protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
         {
-            var dto = item as ReminderViewModel;
+            var reminder = item as ReminderViewModel;
             // Items that are not a ReminderViewModel get no template.
-            if (dto == null)
+            if (reminder == null)
             {
                 return null;
             }
 
-            if (dto.ReminderType == ReminderType.Reminder)
+            if (reminder.ReminderType == ReminderType.Reminder)
             {
                 return ReminderDataTemplate;
             }
 
-            if (dto.ReminderType == ReminderType.Document)
+            if (reminder.ReminderType == ReminderType.Document)
             {
                 return DocumentDataTemplate;
             }
 
-            if (dto.ReminderType == ReminderType.BookingNeed)
+            if (reminder.ReminderType == ReminderType.BookingNeed)
             {
                 return BookingNeedDataTemplate;
             }
 
-            if (dto.ReminderType == ReminderType.Continuation)
+            if (reminder.ReminderType == ReminderType.Continuation)
             {
                 return ContinuationDataTemplate;
             }
 
-            if (dto.ReminderType == ReminderType.HealthScheme)
+            if (reminder.ReminderType == ReminderType.HealthScheme)
             {
                 return HealthSchemeDataTemplate;
             }
 
-            if (dto.ReminderType == ReminderType.TopLevel)
+            if (reminder.ReminderType == ReminderType.TopLevel)
             {
                 return TopLevelDataTemplate;
             }
 
-            if (dto.ReminderType == ReminderType.Consent)
+            if (reminder.ReminderType == ReminderType.Consent)
             {
                 return ConsentDataTemplate;
             }
