@@ -24,18 +24,17 @@ namespace Presentation.Forms
 
             var container = new SimpleContainer();
 
-            var diagnosticsSettings = SetDianosticsSettings();
+            var diagnosticsSettings = CreateDiagnosticsSettings();
             container.Register<IDiagnosticsSettings>(diagnosticsSettings);
             
             container.Register<IDialogService>(r => new DialogService(app));
             // This resolves immediately, so the IDialogService registration must stay above it.
             var dialogService = container.GetResolver().Resolve<IDialogService>();
 
-            var translationService = new TranslationService();
-            container.Register<ITranslationService>(translationService);
+            container.Register<ITranslationService>(new TranslationService());
             container.Register<ILoggingHandler>(r => new LoggingHandler(diagnosticsSettings));
 
-            // Resolves ILoggingHandler at setup time, so line 36 must come first.
+            // Resolves ILoggingHandler at setup time, so its registration above must come first.
             var globalExceptionHandler = new ExceptionHandler(container.GetResolver().Resolve<ILoggingHandler>(), dialogService, diagnosticsSettings);
             // One handler instance backs both interfaces.
             container.Register<IExceptionHandler>(globalExceptionHandler);
@@ -68,7 +67,7 @@ namespace Presentation.Forms
             return container;
         }
 
-        private static IDiagnosticsSettings SetDianosticsSettings()
+        private static IDiagnosticsSettings CreateDiagnosticsSettings()
         {
             return new DiagnosticsSettings
             {

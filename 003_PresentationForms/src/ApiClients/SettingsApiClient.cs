@@ -39,7 +39,6 @@ namespace Presentation.Forms.ApiClients
         /// </summary>
         public async Task<string> GetAsync(string requestUri)
         {
-            HttpResponseMessage response = new HttpResponseMessage();
             HttpClientHandler httpClientHandler = new HttpClientHandler();
 
             using (var client = new HttpClient(httpClientHandler))
@@ -47,7 +46,7 @@ namespace Presentation.Forms.ApiClients
                 client.BaseAddress = new Uri(ApiSettings.HostUrl);
                 client.DefaultRequestHeaders.Add(ApiKeyHeaderKey, ApiSettings.ApiKey);
 
-                response = await client.GetAsync(requestUri);
+                HttpResponseMessage response = await client.GetAsync(requestUri);
 
                 if (response.IsSuccessStatusCode)
                 {
@@ -63,7 +62,6 @@ namespace Presentation.Forms.ApiClients
         /// </summary>
         public async Task<Stream> GetStreamAsync(string requestUri)
         {
-            HttpResponseMessage response = new HttpResponseMessage();
             HttpClientHandler httpClientHandler = new HttpClientHandler();
 
             using (var httpClient = new HttpClient(httpClientHandler))
@@ -72,7 +70,7 @@ namespace Presentation.Forms.ApiClients
                 httpClient.DefaultRequestHeaders.Add(ApiKeyHeaderKey, ApiSettings.ApiKey);
 
                 HttpRequestMessage httpRequestMessage = new HttpRequestMessage(HttpMethod.Get, requestUri);
-                response = await httpClient.SendAsync(httpRequestMessage);
+                HttpResponseMessage response = await httpClient.SendAsync(httpRequestMessage);
                 return await HandleStreamResponseAsync(response);
             }
         }

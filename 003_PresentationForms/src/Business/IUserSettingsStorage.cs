@@ -12,7 +12,7 @@ namespace Presentation.Forms.Business
 		/// </summary>
 		bool HasValidUserSettings();
 		int GetLoggedInMunicipalityCode();
-		void UpdateLoggedInMunicipalityCode(int municipalityCodeCode);
+		void UpdateLoggedInMunicipalityCode(int municipalityCode);
 		void UpdateUserSettings (SettingsDto settingsDto);
 		/// <summary>
 		/// Reads the settings stored under the given municipality code.

@@ -21,14 +21,14 @@ namespace Presentation.Forms.Business
         public SettingsRepository(ISettingsApiClient settingsApiClient,
             IFileStorageService fileStorageService)
         {
-            ITK2SettingsApiClient = settingsApiClient;
+            SettingsApiClient = settingsApiClient;
             FileStorageService = fileStorageService;
         }
         #endregion Constructor
 
         #region Properties
 
-        public ISettingsApiClient ITK2SettingsApiClient { get; }
+        public ISettingsApiClient SettingsApiClient { get; }
 
         public IFileStorageService FileStorageService { get; }
 
@@ -42,7 +42,7 @@ namespace Presentation.Forms.Business
         /// </summary>
         public async Task<string> SettingsApiVersionAsync()
         {
-            string response = await ITK2SettingsApiClient.GetAsync(@"Api/Settings/Version");
+            string response = await SettingsApiClient.GetAsync(@"Api/Settings/Version");
 
             return await Task.Factory.StartNew(() =>
             {
@@ -52,7 +52,7 @@ namespace Presentation.Forms.Business
 
         public async Task<IReadOnlyCollection<MunicipalityDto>> GetMunicipalitySettingsAsync()
         {
-            string response = await ITK2SettingsApiClient.GetAsync(@"Api/Settings/Municipality");
+            string response = await SettingsApiClient.GetAsync(@"Api/Settings/Municipality");
 
             return await Task.Factory.StartNew(() =>
             {
@@ -61,13 +61,12 @@ namespace Presentation.Forms.Business
             });
         }
 
-        public async Task<Stream> GetFileContentByIdAsync(string filename)
+        public async Task<Stream> GetFileContentAsync(string filename)
         {
             filename.ThrowIfParameterIsNullOrWhiteSpace(nameof(filename));
             // The file name goes into the query string exactly as given.
             var request = $@"Api/Settings/File?filename={filename}";
-            var stream = await ITK2SettingsApiClient.GetStreamAsync(request);
-            return stream;
+            return await SettingsApiClient.GetStreamAsync(request);
         }
 
         /// <summary>
@@ -83,7 +82,7 @@ namespace Presentation.Forms.Business
                 if (!FileStorageService.TempFileExists(filename))
                 {
                     // The response stream is disposed once the temp file has been written.
-                    using (var fileStream = await GetFileContentByIdAsync(filename))
+                    using (var fileStream = await GetFileContentAsync(filename))
                     {
                         FileStorageService.CreateTempFile(filename, fileStream);
                     }

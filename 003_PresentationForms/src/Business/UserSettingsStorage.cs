@@ -73,9 +73,9 @@ namespace Presentation.Forms.Business
             return StorageService.LoadObject<int>(LoggedInMunicipalityCodeKey);
         }
 
-        public void UpdateLoggedInMunicipalityCode(int municipalityCodeCode)
+        public void UpdateLoggedInMunicipalityCode(int municipalityCode)
         {
-            StorageService.SaveObject(LoggedInMunicipalityCodeKey, municipalityCodeCode);
+            StorageService.SaveObject(LoggedInMunicipalityCodeKey, municipalityCode);
         }
 
         private MunicipalityDto GetMunicipality(string municipalityCodeStorageKey)

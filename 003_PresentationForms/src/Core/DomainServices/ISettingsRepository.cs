@@ -15,7 +15,7 @@ namespace Core.DomainServices
 		/// Returns a read-only collection, so callers cannot add or remove municipalities.
 		/// </summary>
 		Task<IReadOnlyCollection<MunicipalityDto>> GetMunicipalitySettingsAsync();
-		Task<Stream> GetFileContentByIdAsync (string filename);
+		Task<Stream> GetFileContentAsync (string filename);
 		Task<string> GetTempFilePathForFileAsync(string filename);
 	}
 }
