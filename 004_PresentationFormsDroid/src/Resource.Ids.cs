@@ -2,7 +2,7 @@
 
 namespace Presentation.Forms.Droid {
     // The resource ids MainActivity names, and the declarations of the Styleable arrays that
-    // Resource.2.designer.cs fills in.
+    // Resource.Styleable.designer.cs fills in.
     public partial class Resource {
         
         public partial class Layout {
