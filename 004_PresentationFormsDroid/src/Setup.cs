@@ -1,5 +1,3 @@
-using System.Net;
-using System.Security.Authentication;
 using Android.Content;
 using Core.DomainServices;
 using Plugin.CurrentActivity;
@@ -71,12 +69,12 @@ namespace Presentation.Forms.Droid
             // The same monitor instance is registered as IActivityHandler and passed to
             // AuthenticationManager, so activity reported through the container reaches the
             // monitor the authentication manager uses.
-            var inActivityMonitor = new InactivityMonitor(exceptionHandler, platformTimer, maximumTimeSpan, true);
+            var inactivityMonitor = new InactivityMonitor(exceptionHandler, platformTimer, maximumTimeSpan, true);
 
-            container.Register<IActivityHandler>(inActivityMonitor);
+            container.Register<IActivityHandler>(inactivityMonitor);
 
             IAuthenticationManager authenticationManager =
-                new AuthenticationManager(inActivityMonitor, threadDispatcher,
+                new AuthenticationManager(inactivityMonitor, threadDispatcher,
                 container.GetResolver().Resolve<ITK2Repository>(), container.GetResolver().Resolve<ITK2UserSession>(),
                 container.GetResolver().Resolve<IUserSettingsStorage>(), dialogService,
                 container.GetResolver().Resolve<IAppVersionSettings>());

@@ -20,8 +20,7 @@ namespace Presentation.Forms.Droid.Renderers
             {
                 // "FontAwesome.otf" must be in the Android assets. A new typeface is created each
                 // time the element changes.
-                Typeface typeface = Typeface.CreateFromAsset(Context.Assets, "FontAwesome.otf");
-                Control.Typeface = typeface;
+                Control.Typeface = Typeface.CreateFromAsset(Context.Assets, "FontAwesome.otf");
             }
 
         }

@@ -29,9 +29,8 @@ namespace Presentation.Forms.Droid.Renderers
                 if (element == null)
                     return;
 
-                var text = element.Text?.ToString();
 #pragma warning disable 618
-                Control.SetText(Html.FromHtml(text), TextView.BufferType.Spannable);
+                Control.SetText(Html.FromHtml(element.Text), TextView.BufferType.Spannable);
 #pragma warning restore 618
             }
             catch (Exception)
